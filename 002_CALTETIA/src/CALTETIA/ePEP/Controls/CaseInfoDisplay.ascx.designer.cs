@@ -1,0 +1,9 @@
+namespace CALTETIA.ePEP.Controls
+{
+    public partial class CaseInfoDisplay
+    {
+        protected global::DevExpress.Web.ASPxEditors.ASPxLabel lblCaseName;
+
+        protected global::DevExpress.Web.ASPxEditors.ASPxLabel lblCaseStatus;
+    }
+}

@@ -1,0 +1,20 @@
+namespace CALTETIA.ePEP
+{
+    public partial class ProductionInfo
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.ScriptManager ScriptManager1;
+        protected global::System.Web.UI.WebControls.Literal litToolTip00;
+        protected global::System.Web.UI.WebControls.Literal litConsumption;
+        protected global::CALTETIA.ePEP.Controls.StepNavigator stepNav;
+        protected global::DevExpress.Web.ASPxEditors.ASPxLabel lblStepInstructions;
+        protected global::CALTETIA.ePEP.Controls.CaseInfoDisplay caseInfo;
+        protected global::DevExpress.Web.ASPxGridView.ASPxGridView gridProductInfo;
+        protected global::DevExpress.Web.ASPxEditors.ASPxHyperLink lnkNew;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnPrev;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnSaveXML;
+        protected global::DevExpress.Web.ASPxEditors.ASPxButton btnNext;
+        protected global::System.Web.UI.WebControls.ObjectDataSource dsPeriod;
+    }
+}
