@@ -7,6 +7,7 @@ using System.Data;
 using System.Linq;
 using System.Data.SqlClient;
 using ALMELIX.Utilities.Data;
+using ALMELIX.Utilities.Models;
 using System.Xml.Linq;
 using System.Web;
 #endregion

@@ -7,6 +7,7 @@ using System.Text;
 using System.Linq;
 using ALMELIX.Utilities.Business;
 using ALMELIX.Utilities.Data;
+using ALMELIX.Utilities.Models;
 using CALTETIA.ePEP.Data;
 namespace CALTETIA.ePEP.Business
 {

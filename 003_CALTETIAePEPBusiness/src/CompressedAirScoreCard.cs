@@ -6,6 +6,7 @@ using System.Data;
 using ALMELIX.Utilities;
 using ALMELIX.Utilities.Data;
 using ALMELIX.Utilities.Business;
+using ALMELIX.Utilities.Models;
 
 namespace CALTETIA.ePEP.Business
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using CALTETIA.ePEP.Data;
 using ALMELIX.Utilities.Business;
 using ALMELIX.Utilities.Data;
+using ALMELIX.Utilities.Models;
 
 namespace CALTETIA.ePEP.Business
 {

@@ -6,6 +6,7 @@ namespace CALTETIA.ePEP.Business {
 	using System.Linq;
 	using ALMELIX.Utilities.Business;
 	using ALMELIX.Utilities.Data;
+	using ALMELIX.Utilities.Models;
 	using CALTETIA.ePEP.Data;
 
 	/// <summary>

@@ -7,6 +7,7 @@ using ALMELIX.Utilities.Data;
 using System.Data;
 using System.Xml.Linq;
 using ALMELIX.Utilities.Business;
+using ALMELIX.Utilities.Models;
 using ePepScorecard = CALTETIA.ePEP.Data.Scorecard;
 
 namespace CALTETIA.ePEP.Business

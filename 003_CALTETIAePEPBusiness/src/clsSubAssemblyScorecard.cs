@@ -7,6 +7,7 @@ using System.Collections.Generic;
 
 using ALMELIX.Utilities.Data;
 using ALMELIX.Utilities.Business;
+using ALMELIX.Utilities.Models;
 
 using CALTETIA.ePEP.Data;
 using System.Xml.Linq;

@@ -9,6 +9,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using ALMELIX.Utilities.Business;
+using ALMELIX.Utilities.Models;
 
 namespace ALMELIX.Utilities.Data
 {
