@@ -8,6 +8,12 @@ packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
 
 build() {
     dotnet build ePEP.sln -nologo -v q
+    # The reference database: schema and seed SQL, built into a SQLite file.
+    mkdir -p 004_CALTETIAePEPData/bin
+    rm -f 004_CALTETIAePEPData/bin/ePEP.db
+    for f in schema seed cases; do
+        [ ! -f "004_CALTETIAePEPData/sql/$f.sql" ] || sqlite3 -bail 004_CALTETIAePEPData/bin/ePEP.db < "004_CALTETIAePEPData/sql/$f.sql"
+    done
 }
 
 case "${1:-build}" in

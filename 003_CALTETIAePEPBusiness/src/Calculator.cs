@@ -147,8 +147,7 @@ namespace CALTETIA.ePEP.Business
                 if (!tempReader.IsClosed)
                     tempReader.Close();
             }
-            // The shift read from the temperature unit is also added to the converted pressure.
-            double pressConv = pressure * pressureBaseUnit + tempBaseUnitShift;
+            double pressConv = pressure * pressureBaseUnit;
             double tempConv = temperature * tempBaseUnit + tempBaseUnitShift;
             double steamHeat = GetSteamHeatingValue(pressConv, tempConv);
             SteamUsage = steamHeat * steamUsePerPeriod * steamBaseUnit; 

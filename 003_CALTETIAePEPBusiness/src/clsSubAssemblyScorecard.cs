@@ -44,10 +44,7 @@ namespace CALTETIA.ePEP.Business
 
             try
             {
-                if (reader.Read())
-                {
-                    recActions.Load(reader);
-                }
+                recActions.Load(reader);
             }
             catch (Exception)
             {

@@ -152,7 +152,7 @@ namespace CALTETIA.ePEP.Data
                 where Answer_Domain = @AnswerDomain
                 and Tool_ID = @ToolID
                 and Deleted is null
-                and Answer_ID is not null
+                and A1.Answer_ID is not null
                 order by Answer_Sequence";
 
             if (CaseInformation.Online)

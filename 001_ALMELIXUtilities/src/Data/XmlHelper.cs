@@ -53,8 +53,8 @@ namespace ALMELIX.Utilities.Data
         public static string XmlTagWrap<T>(Expression<Func<T>> variable)
         {
             // Only works for a member access such as () => someField; any other expression makes
-            // the cast throw. The value is not escaped.
-            return string.Format("<{0}>{1}</{0}>", ((MemberExpression)variable.Body).Member.Name, variable.Compile()());
+            // the cast throw.
+            return string.Format("<{0}>{1}</{0}>", ((MemberExpression)variable.Body).Member.Name, EscapeXmlChars(Convert.ToString(variable.Compile()())));
         }
 
         public static string GetSingleValueFromXml(string fileData, string nodeName)
