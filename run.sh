@@ -2,6 +2,9 @@
 # Builds, tests and starts ePEP.
 #   bash run.sh build    build every project
 #   bash run.sh test     build, then run all tests under Mono
+#   bash run.sh start [offline]
+#                        build, then serve the web app on 127.0.0.1 (port: EPEP_PORT, 8080 when unset)
+#                        with nginx and mono-fastcgi-server4 until stopped (Ctrl-C)
 set -euo pipefail
 cd "$(dirname "$0")"
 packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
@@ -14,6 +17,31 @@ build() {
     for f in schema seed cases; do
         [ ! -f "004_CALTETIAePEPData/sql/$f.sql" ] || sqlite3 -bail 004_CALTETIAePEPData/bin/ePEP.db < "004_CALTETIAePEPData/sql/$f.sql"
     done
+    # The pages' client script from the npm registry (jquery 1.8.3 lists node-only dependencies
+    # with build scripts, which the browser build does not need).
+    (cd 002_CALTETIA/src/CALTETIA && npm install --ignore-scripts --no-package-lock --no-audit --no-fund --loglevel=error)
+}
+
+# Writes the settings that differ by mode into App_Data (untracked; Web.config reads them), then
+# runs mono-fastcgi-server4 behind nginx, both logging into .run/.
+start() {
+    local mode=${1:-online} port=${EPEP_PORT:-8080}
+    local app=$PWD/002_CALTETIA/src/CALTETIA run=$PWD/.run
+    mkdir -p "$run" "$app/App_Data"
+    if [ "$mode" = offline ]; then
+        printf '<appSettings>\n  <add key="Online" value="false" />\n</appSettings>\n' > "$app/App_Data/Mode.config"
+        printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="Data Source=%s" />\n</connectionStrings>\n' \
+            "$PWD/004_CALTETIAePEPData/bin/ePEP.db" > "$app/App_Data/ConnectionStrings.config"
+    else
+        echo "online mode needs the SQL Server stand-in: not yet" >&2; exit 2
+    fi
+    sed -e "s|@PORT@|$port|; s|@APP@|$app|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
+    trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT INT TERM
+    fastcgi-mono-server4 /applications=/:"$app"/ /socket=unix:"$run/fastcgi.socket" > "$run/mono.log" 2>&1 &
+    nginx -c "$run/nginx.conf" -p "$run" &
+    until curl -s -o /dev/null "http://127.0.0.1:$port/"; do sleep 1; done
+    echo "ePEP ($mode) at http://127.0.0.1:$port/"
+    wait
 }
 
 case "${1:-build}" in
@@ -22,6 +50,9 @@ case "${1:-build}" in
     test)
         build
         mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/ePEP.Tests/bin/ePEP.Tests.dll -noshadow ;;
+    start)
+        build
+        start "${2:-online}" ;;
     *)
-        echo "usage: bash run.sh build|test" >&2; exit 2 ;;
+        echo "usage: bash run.sh build|test|start [offline]" >&2; exit 2 ;;
 esac

@@ -442,6 +442,7 @@ namespace CALTETIA.ePEP.Business
             if (!caseInfoRow.IsNull("IndustryID"))
                 IndustryID = Convert.ToInt32(caseInfoRow["IndustryID"]);
 
+            EnergySystems.Clear();
             DataRow Energy = EnergySystems.NewRow();
             Energy["CaseID"] = CaseID;
             Energy["ToolID"] = 4;
@@ -513,6 +514,7 @@ namespace CALTETIA.ePEP.Business
                 "sp_Case_Opportunities_SELECT",
                 sqlParams))
             {
+                SavingsOpportunities.Clear();
                 SavingsOpportunities.Load(reader);
             }
         }

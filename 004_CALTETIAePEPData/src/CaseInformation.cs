@@ -110,9 +110,7 @@ namespace CALTETIA.ePEP.Data
             List<SqlParameter> parameters = new List<SqlParameter>();
             parameters.Add(SqlHelper.ConvertToParameter("@ToolID", ToolID));
             parameters.Add(SqlHelper.ConvertToParameter("@CaseID", CaseID));
-            // This calls the production stream procedure, not an opportunities procedure, so the
-            // columns come from that procedure whenever it returns a table.
-            using (DataSet returnValue = SqlHelper.GetDataSet(Properties.Settings.Default.ConnectionStringName, "sp_Case_Production_Stream_SELECT", parameters))
+            using (DataSet returnValue = SqlHelper.GetDataSet(Properties.Settings.Default.ConnectionStringName, "sp_Case_Opportunities_SELECT", parameters))
             {
 
                 // The fallback schema below is used only when the procedure returns no result set
@@ -274,7 +272,14 @@ namespace CALTETIA.ePEP.Data
 
         public static Int32 ImportQuickPEP(Int32 ToolID, String Username, String CaseXML)
         {
-            return 0;
+            List<SqlParameter> parameters = new List<SqlParameter>();
+            parameters.Add(SqlHelper.ConvertToParameter("@ToolID", ToolID));
+            parameters.Add(SqlHelper.ConvertToParameter("@Username", Username));
+            parameters.Add(SqlHelper.ConvertToParameter("@CaseXML", CaseXML));
+            parameters.Add(SqlHelper.ConvertToDirectionParameter("@CaseIDOut", 0, SqlDbType.Int, ParameterDirection.Output));
+            SqlHelper.ExecuteNonQuery(Properties.Settings.Default.ConnectionStringName, "sp_Case_QuickPEP_IMPORT", parameters);
+            // Index 3 is @CaseIDOut, the new case; 0 when the file is no case.
+            return Convert.ToInt32(parameters[3].Value);
         }
 
 

@@ -33,6 +33,8 @@ namespace CALTETIA.ePEP.Data
                 parms.Add(SqliteHelper.ConvertToParameter("@Temp", temperature));
                 sqldr = SqliteHelper.GetDataReader(Properties.Settings.Default.ConnectionStringName, sql, parms, CommandType.Text);
             }
+            // Disposing the reader closes its connection: online, unclosed readers empty the pool.
+            using (sqldr)
             if (sqldr.Read())
             {
                 return Convert.ToDouble(sqldr["SHV"]);
@@ -68,6 +70,7 @@ namespace CALTETIA.ePEP.Data
             }
             // Only the first matching row is read. With overlapping bands, the result depends on
             // row order. With no match, 0 is returned.
+            using (sqldr)
             if (sqldr.Read())
             {
                 return Convert.ToDouble(sqldr["PotentialSavings"]);
