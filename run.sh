@@ -4,7 +4,8 @@
 #   bash run.sh test     build, then run all tests under Mono
 #   bash run.sh start [offline]
 #                        build, then serve the web app on 127.0.0.1 (port: EPEP_PORT, 8080 when unset)
-#                        with nginx and mono-fastcgi-server4 until stopped (Ctrl-C)
+#                        with nginx and mono-fastcgi-server4 (on port + 2) until stopped (Ctrl-C); online,
+#                        the SQL Server stand-in listens on port + 1 and EPEP_USER (jsmith) is signed in
 set -euo pipefail
 cd "$(dirname "$0")"
 packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
@@ -27,17 +28,26 @@ build() {
 start() {
     local mode=${1:-online} port=${EPEP_PORT:-8080}
     local app=$PWD/002_CALTETIA/src/CALTETIA run=$PWD/.run
-    mkdir -p "$run" "$app/App_Data"
+    mkdir -p "$run/tmp" "$app/App_Data"
+    trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT INT TERM
     if [ "$mode" = offline ]; then
         printf '<appSettings>\n  <add key="Online" value="false" />\n</appSettings>\n' > "$app/App_Data/Mode.config"
         printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="Data Source=%s" />\n</connectionStrings>\n' \
             "$PWD/004_CALTETIAePEPData/bin/ePEP.db" > "$app/App_Data/ConnectionStrings.config"
     else
-        echo "online mode needs the SQL Server stand-in: not yet" >&2; exit 2
+        # Online: the SQL Server stand-in on the next port, on a copy of the database that a
+        # rebuild keeps (it holds the saved cases), and a signed-in SharePoint user.
+        local sqlport=$((port + 1)) user=${EPEP_USER:-jsmith}
+        [ -f "$run/ePEP.online.db" ] || cp 004_CALTETIAePEPData/bin/ePEP.db "$run/ePEP.online.db"
+        mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" "$run/ePEP.online.db" > "$run/sqlserver.log" 2>&1 &
+        printf '<appSettings>\n  <add key="Online" value="true" />\n  <add key="SharePointUser" value="%s" />\n</appSettings>\n' \
+            "$user" > "$app/App_Data/Mode.config"
+        local server="Data Source=127.0.0.1,$sqlport;Initial Catalog=ePEP;User ID=epep;Password=epep"
+        printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="%s" />\n  <add name="ConnectionStringNew" connectionString="%s" />\n</connectionStrings>\n' \
+            "$server" "$server" > "$app/App_Data/ConnectionStrings.config"
     fi
-    sed -e "s|@PORT@|$port|; s|@APP@|$app|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
-    trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT INT TERM
-    fastcgi-mono-server4 /applications=/:"$app"/ /socket=unix:"$run/fastcgi.socket" > "$run/mono.log" 2>&1 &
+    sed -e "s|@PORT@|$port|; s|@FASTCGI@|$((port + 2))|; s|@APP@|$app|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
+    fastcgi-mono-server4 /applications=/:"$app"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
     nginx -c "$run/nginx.conf" -p "$run" &
     until curl -s -o /dev/null "http://127.0.0.1:$port/"; do sleep 1; done
     echo "ePEP ($mode) at http://127.0.0.1:$port/"
