@@ -162,7 +162,7 @@ namespace CALTETIA.ePEP
                   p.DeleteRow((int)prodStreamKey);
                  
                   if (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly)
-                      CaseInformation.DeleteCaseProductionStream(Settings.Default.ToolID, CurrentCaseID.Value, (int)prodStreamKey);
+                      Data.CaseInformation.DeleteCaseProductionStream(Settings.Default.ToolID, CurrentCaseID.Value, (int)prodStreamKey);
 
                   _currentCase.ProductionTable = p.ProdTable;
                   CurrentCaseXML = _currentCase.ConvertToXml();

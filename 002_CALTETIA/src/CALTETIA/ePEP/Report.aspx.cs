@@ -160,6 +160,23 @@ namespace CALTETIA.ePEP
 			((XYDiagram)dxChartAnnualUsage.Diagram).AxisX.Title.Text = Resources.ePEPReportResource.EnergyType;
 		}
 		
+		/// <summary>
+		/// Fills _savingsTable with the potential savings per system, named for display, and binds
+		/// the savings grid and chart to it.
+		/// </summary>
+		private void BindEnergySavings() {
+			_savingsTable = _currentCase.CalculateSavings();
+			AddFormattedNames();
+			
+			gvPotentialSavings.DataSource = _savingsTable;
+			gvPotentialSavings.DataBind();
+			
+			dxChartSavings.Series["Savings"].DataSource = _savingsTable;
+			dxChartSavings.Series["Savings"].ArgumentDataMember = "FormattedSystemName";
+			dxChartSavings.Series["Savings"].ValueDataMembers.AddRange(new string[] { "UsageSavings" });
+			dxChartSavings.DataBind();
+		}
+		
 		private void BindCaseInfo() {
 			lblCase.Text = _currentCase.CaseName;
 			lblContactEmail.Text = _currentCase.ContactEmail;

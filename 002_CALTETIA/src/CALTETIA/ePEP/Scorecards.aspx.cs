@@ -131,8 +131,8 @@ namespace CALTETIA.ePEP
 
             // Case Info section
             caseInfo.CaseStatus = (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly) 
-                ? CaseInfoDisplay.Status.OpenEditable 
-                : CaseInfoDisplay.Status.OpenReadOnly;
+                ? CaseInfoDisplay.Status.Online 
+                : CaseInfoDisplay.Status.Offline;
             caseInfo.CaseName = CurrentCaseName;
             caseInfo.ShowOfflineTooltip = true;
 
@@ -213,14 +213,14 @@ namespace CALTETIA.ePEP
             QnA ucQnA = sender as QnA;
             if (ucQnA != null)
             {
-                if (ucQnA.Type == Question.AnswerType.Radio)
+                if (ucQnA.Type == Question.AnswerType.RadioButtonList)
                 {
                     if (ucQnA.PossibleAnswers.Count > 2)
                     {
                         ucQnA.RadioRepeatDirection = RepeatDirection.Vertical;
                     }
                 }
-                else if (ucQnA.Type == Question.AnswerType.DecimalNumeric)
+                else if (ucQnA.Type == Question.AnswerType.Text)
                 {
                     ucQnA.ValidationSettings.RegularExpression = "^(100)|((\\d{1,2})?(\\.\\d+)?)$";
                     ucQnA.ValidationSettings.RegularExpressionErrorMessage = Resources.EPEP_Scorecards.PC_Number_Error;
@@ -256,7 +256,7 @@ namespace CALTETIA.ePEP
         protected void ucQnA_SGE_DataBinding(object sender, EventArgs e)
         {
             QnA ucQnA = sender as QnA;
-            if (ucQnA != null && ucQnA.Type == Question.AnswerType.Radio)
+            if (ucQnA != null && ucQnA.Type == Question.AnswerType.RadioButtonList)
             {
                 ucQnA.RadioRepeatDirection = RepeatDirection.Vertical;
             }

@@ -127,7 +127,7 @@ namespace CALTETIA.ePEP
 					// is removed in every case.
 					if (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly)
 					{
-						CaseInformation.DeleteCaseEnergyStream(Data.Properties.Settings.Default.ToolID,
+						Data.CaseInformation.DeleteCaseEnergyStream(Data.Properties.Settings.Default.ToolID,
 															   CurrentCaseID.Value,
 															   pk.Value);
 					}

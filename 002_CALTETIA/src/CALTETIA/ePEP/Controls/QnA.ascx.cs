@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Web.UI.WebControls;
 
 using CALTETIA.ePEP.Business;
-using CALTETIA.ePEP.Business.Question;
+using static CALTETIA.ePEP.Business.Question;
 using DevExpress.Web.ASPxEditors;
 
 namespace CALTETIA.ePEP.Controls
@@ -215,7 +215,7 @@ namespace CALTETIA.ePEP.Controls
 		protected void Page_Load(object sender, EventArgs e)
 		{
 			// On postback the posted editor value is copied into Answer so it survives in
-			// ViewState. DropDownList leaves the stored Answer untouched, and Label clears it.
+			// ViewState. None leaves the stored Answer untouched, and Header clears it.
 			if (IsPostBack)
 			{
 				switch (this.Type)
@@ -225,18 +225,18 @@ namespace CALTETIA.ePEP.Controls
 						// CheckBoxList.
 						Answer = chkAnswer.SelectedValues.Cast<string>().ToList();
 						break;
-					case AnswerType.DropDownList:
+					case AnswerType.None:
 						break;
-					case AnswerType.Label:
+					case AnswerType.Header:
 						Answer = null;
 						break;
-					case AnswerType.RadioButton:
+					case AnswerType.YesNo:
 						Answer = rdAnswer.Value;
 						break;
 					case AnswerType.RadioButtonList:
 						Answer = rdAnswer.Value;
 						break;
-					case AnswerType.TextBox:
+					case AnswerType.Text:
 						Answer = txtAnswer.Text;
 						break;
 				}
@@ -248,7 +248,7 @@ namespace CALTETIA.ePEP.Controls
 
 		/// <summary>
 		/// The order matters: items must exist before BindAnswer selects them by value, and the
-		/// non-child Label class set in BindPossibleAnswers has to override the class chosen in
+		/// non-child Header class set in BindPossibleAnswers has to override the class chosen in
 		/// SetControlState.
 		/// </summary>
 		public override void DataBind()
@@ -267,9 +267,9 @@ namespace CALTETIA.ePEP.Controls
 		public void SetControlState()
 		{
 			// Reset visibility in case of DataBind doesn't get called
-			this.rdAnswer.Visible = this.Type == AnswerType.RadioButtonList || this.Type == AnswerType.RadioButton;
+			this.rdAnswer.Visible = this.Type == AnswerType.RadioButtonList || this.Type == AnswerType.YesNo;
 			this.chkAnswer.Visible = this.Type == AnswerType.CheckBoxList;
-			this.txtAnswer.Visible = this.Type == AnswerType.TextBox;
+			this.txtAnswer.Visible = this.Type == AnswerType.Text;
 
 			// Set radio button orientation
 			this.rdAnswer.RepeatDirection = this.RadioRepeatDirection;
@@ -308,19 +308,19 @@ namespace CALTETIA.ePEP.Controls
 		private void BindPossibleAnswers()
 		{
 			// A text box has no list of options to fill.
-			if (this.Type == AnswerType.TextBox)
+			if (this.Type == AnswerType.Text)
 				return;
 
 			switch (this.Type)
 			{
-				case AnswerType.Label:
+				case AnswerType.Header:
 					if (!IsChild)
 					{
 						// Adjust the Q/A div class for a "Parent" answer
 						this.divQA.Attributes["class"] = "ScoreCardParentQA";
 
-						// A top-level Label keeps the parent style and needs no items. A child
-						// Label falls through with its class left as SetControlState set it.
+						// A top-level Header keeps the parent style and needs no items. A child
+						// Header falls through with its class left as SetControlState set it.
 						return;
 					}
 					break;
@@ -335,9 +335,9 @@ namespace CALTETIA.ePEP.Controls
 					chkAnswer.Height = (Height != null) ? Height.Value : Unit.Pixel(21 * chkAnswer.Items.Count);
 					
 					break;
-				// RadioButton and RadioButtonList share the same rdAnswer editor and fill it the
+				// YesNo and RadioButtonList share the same rdAnswer editor and fill it the
 				// same way.
-				case AnswerType.RadioButton:
+				case AnswerType.YesNo:
 					rdAnswer.Items.Clear();
 
 					foreach (Answer option in PossibleAnswers)
@@ -364,7 +364,7 @@ namespace CALTETIA.ePEP.Controls
 			{
 				switch (this.Type)
 				{
-					case AnswerType.DropDownList:
+					case AnswerType.None:
 						break;
 					case AnswerType.CheckBoxList:
 						// For CheckBoxList, Answer must hold a List<string>. Values with no
@@ -376,7 +376,7 @@ namespace CALTETIA.ePEP.Controls
 								chkAnswer.Items.FindByValue(answer).Selected = true;
 
 						break;
-					case AnswerType.RadioButton:
+					case AnswerType.YesNo:
 						// An Answer that matches no item leaves every radio button unselected.
 						if (rdAnswer.Items.FindByValue(this.Answer) != null)
 							rdAnswer.Items.FindByValue(this.Answer).Selected = true;
@@ -387,7 +387,7 @@ namespace CALTETIA.ePEP.Controls
 							rdAnswer.Items.FindByValue(this.Answer).Selected = true;
 
 						break;
-					case AnswerType.TextBox:
+					case AnswerType.Text:
 						txtAnswer.Text = Convert.ToString(this.Answer);
 
 						break;
@@ -402,9 +402,9 @@ namespace CALTETIA.ePEP.Controls
 
 			if (this.Type == AnswerType.CheckBoxList)
 				chkAnswer.ClientSideEvents.SelectedIndexChanged = ClientSideEvents.SelectedIndexChanged;
-			else if (this.Type == AnswerType.RadioButton || this.Type == AnswerType.RadioButtonList)
+			else if (this.Type == AnswerType.YesNo || this.Type == AnswerType.RadioButtonList)
 				rdAnswer.ClientSideEvents.SelectedIndexChanged = ClientSideEvents.SelectedIndexChanged;
-			else if (this.Type == AnswerType.TextBox)
+			else if (this.Type == AnswerType.Text)
 				txtAnswer.ClientSideEvents.TextChanged = ClientSideEvents.TextChanged;
 
 			// The validation handler goes to all three editors whatever the Type, while the change
@@ -419,7 +419,7 @@ namespace CALTETIA.ePEP.Controls
 			if (this.ValidationSettings == null)
 				return;
 
-			if (this.Type == AnswerType.TextBox)
+			if (this.Type == AnswerType.Text)
 			{
 				this.txtAnswer.ValidationSettings.RequiredField.IsRequired = this.ValidationSettings.IsRequired;
 				this.txtAnswer.ValidationSettings.RequiredField.ErrorText = this.ValidationSettings.RequiredErrorMessage;
@@ -438,7 +438,7 @@ namespace CALTETIA.ePEP.Controls
 
 				this.chkAnswer.ValidationSettings.ValidationGroup = this.ValidationSettings.ValidationGroup;
 			}
-			else if (this.Type == AnswerType.RadioButton || this.Type == AnswerType.RadioButtonList)
+			else if (this.Type == AnswerType.YesNo || this.Type == AnswerType.RadioButtonList)
 			{
 				this.rdAnswer.ValidationSettings.RequiredField.IsRequired = this.ValidationSettings.IsRequired;
 				this.rdAnswer.ValidationSettings.RequiredField.ErrorText = this.ValidationSettings.RequiredErrorMessage;
@@ -450,6 +450,7 @@ namespace CALTETIA.ePEP.Controls
 	}
 
 #region ClientSideEvents Properties Series
+	[Serializable]
 	public class ClientSideEventList : INamingContainer
 	{
 		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
@@ -460,6 +461,25 @@ namespace CALTETIA.ePEP.Controls
 
 		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
 		public string Validation { get; set; }
+	}
+
+	[Serializable]
+	public class ValidationSettings
+	{
+		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
+		public bool IsRequired { get; set; }
+
+		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
+		public string RequiredErrorMessage { get; set; }
+
+		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
+		public string RegularExpression { get; set; }
+
+		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
+		public string RegularExpressionErrorMessage { get; set; }
+
+		[PersistenceMode(PersistenceMode.Attribute), NotifyParentProperty(true)]
+		public string ValidationGroup { get; set; }
 	}
 	#endregion
 
