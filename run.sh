@@ -2,6 +2,7 @@
 # Builds, tests and starts ePEP.
 #   bash run.sh build    build every project
 #   bash run.sh test     build, then run all tests under Mono
+#   bash run.sh serve [offline]   the same without building (the web tests start the app this way)
 #   bash run.sh start [offline]
 #                        build, then serve the web app on 127.0.0.1 (port: EPEP_PORT, 8080 when unset)
 #                        with nginx and mono-fastcgi-server4 (on port + 2) until stopped (Ctrl-C); online,
@@ -24,10 +25,10 @@ build() {
 }
 
 # Writes the settings that differ by mode into App_Data (untracked; Web.config reads them), then
-# runs mono-fastcgi-server4 behind nginx, both logging into .run/.
+# runs mono-fastcgi-server4 behind nginx, both logging into .run/<port>/.
 start() {
     local mode=${1:-online} port=${EPEP_PORT:-8080}
-    local app=$PWD/002_CALTETIA/src/CALTETIA run=$PWD/.run
+    local app=$PWD/002_CALTETIA/src/CALTETIA run=$PWD/.run/$port
     mkdir -p "$run/tmp" "$app/App_Data"
     trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT INT TERM
     if [ "$mode" = offline ]; then
@@ -38,8 +39,8 @@ start() {
         # Online: the SQL Server stand-in on the next port, on a copy of the database that a
         # rebuild keeps (it holds the saved cases), and a signed-in SharePoint user.
         local sqlport=$((port + 1)) user=${EPEP_USER:-jsmith}
-        [ -f "$run/ePEP.online.db" ] || cp 004_CALTETIAePEPData/bin/ePEP.db "$run/ePEP.online.db"
-        mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" "$run/ePEP.online.db" > "$run/sqlserver.log" 2>&1 &
+        [ -f .run/ePEP.online.db ] || cp 004_CALTETIAePEPData/bin/ePEP.db .run/ePEP.online.db
+        mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" .run/ePEP.online.db > "$run/sqlserver.log" 2>&1 &
         printf '<appSettings>\n  <add key="Online" value="true" />\n  <add key="SharePointUser" value="%s" />\n</appSettings>\n' \
             "$user" > "$app/App_Data/Mode.config"
         local server="Data Source=127.0.0.1,$sqlport;Initial Catalog=ePEP;User ID=epep;Password=epep"
@@ -47,7 +48,8 @@ start() {
             "$server" "$server" > "$app/App_Data/ConnectionStrings.config"
     fi
     sed -e "s|@PORT@|$port|; s|@FASTCGI@|$((port + 2))|; s|@APP@|$app|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
-    fastcgi-mono-server4 /applications=/:"$app"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
+    # ASP.NET runs shadow copies of bin/: the SQLite interop is found through the library path.
+    LD_LIBRARY_PATH="$app/bin" fastcgi-mono-server4 /applications=/:"$app"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
     nginx -c "$run/nginx.conf" -p "$run" &
     until curl -s -o /dev/null "http://127.0.0.1:$port/"; do sleep 1; done
     echo "ePEP ($mode) at http://127.0.0.1:$port/"
@@ -63,6 +65,8 @@ case "${1:-build}" in
     start)
         build
         start "${2:-online}" ;;
+    serve)
+        start "${2:-online}" ;;
     *)
-        echo "usage: bash run.sh build|test|start [offline]" >&2; exit 2 ;;
+        echo "usage: bash run.sh build|test|start [offline]|serve [offline]" >&2; exit 2 ;;
 esac
