@@ -51,7 +51,8 @@ start() {
     # ASP.NET runs shadow copies of bin/: the SQLite interop is found through the library path.
     LD_LIBRARY_PATH="$app/bin" fastcgi-mono-server4 /applications=/:"$app"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
     nginx -c "$run/nginx.conf" -p "$run" &
-    until curl -s -o /dev/null "http://127.0.0.1:$port/"; do sleep 1; done
+    # Ready once mono answers (nginx alone answers 502); the first request also compiles step 1.
+    until [ "$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$port/ePEP/CaseInformation.aspx")" = 200 ]; do sleep 1; done
     echo "ePEP ($mode) at http://127.0.0.1:$port/"
     wait
 }
