@@ -24,17 +24,24 @@ build() {
     (cd 002_CALTETIA/src/CALTETIA && npm install --ignore-scripts --no-package-lock --no-audit --no-fund --loglevel=error)
 }
 
-# Writes the settings that differ by mode into App_Data (untracked; Web.config reads them), then
-# runs mono-fastcgi-server4 behind nginx, both logging into .run/<port>/.
+# Serves the app root through an instance folder .run/<port>/app: links to every file of the app root
+# and an App_Data of its own holding the settings that differ by mode (Web.config reads them), so
+# instances on other ports and modes run side by side. mono-fastcgi-server4 runs behind nginx, both
+# logging into .run/<port>/.
 start() {
     local mode=${1:-online} port=${EPEP_PORT:-8080}
     local app=$PWD/002_CALTETIA/src/CALTETIA run=$PWD/.run/$port
-    mkdir -p "$run/tmp" "$app/App_Data"
+    local site=$run/app
     trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT INT TERM
+    rm -rf "$site"
+    mkdir -p "$run/tmp" "$site/App_Data"
+    for f in "$app"/*; do
+        [ "$f" = "$app/App_Data" ] || ln -s "$f" "$site/"
+    done
     if [ "$mode" = offline ]; then
-        printf '<appSettings>\n  <add key="Online" value="false" />\n</appSettings>\n' > "$app/App_Data/Mode.config"
+        printf '<appSettings>\n  <add key="Online" value="false" />\n</appSettings>\n' > "$site/App_Data/Mode.config"
         printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="Data Source=%s" />\n</connectionStrings>\n' \
-            "$PWD/004_CALTETIAePEPData/bin/ePEP.db" > "$app/App_Data/ConnectionStrings.config"
+            "$PWD/004_CALTETIAePEPData/bin/ePEP.db" > "$site/App_Data/ConnectionStrings.config"
     else
         # Online: the SQL Server stand-in on the next port, on a copy of the database that a
         # rebuild keeps (it holds the saved cases), and a signed-in SharePoint user.
@@ -42,14 +49,14 @@ start() {
         [ -f .run/ePEP.online.db ] || cp 004_CALTETIAePEPData/bin/ePEP.db .run/ePEP.online.db
         mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" .run/ePEP.online.db > "$run/sqlserver.log" 2>&1 &
         printf '<appSettings>\n  <add key="Online" value="true" />\n  <add key="SharePointUser" value="%s" />\n</appSettings>\n' \
-            "$user" > "$app/App_Data/Mode.config"
+            "$user" > "$site/App_Data/Mode.config"
         local server="Data Source=127.0.0.1,$sqlport;Initial Catalog=ePEP;User ID=epep;Password=epep"
         printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="%s" />\n  <add name="ConnectionStringNew" connectionString="%s" />\n</connectionStrings>\n' \
-            "$server" "$server" > "$app/App_Data/ConnectionStrings.config"
+            "$server" "$server" > "$site/App_Data/ConnectionStrings.config"
     fi
-    sed -e "s|@PORT@|$port|; s|@FASTCGI@|$((port + 2))|; s|@APP@|$app|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
+    sed -e "s|@PORT@|$port|; s|@FASTCGI@|$((port + 2))|; s|@APP@|$site|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
     # ASP.NET runs shadow copies of bin/: the SQLite interop is found through the library path.
-    LD_LIBRARY_PATH="$app/bin" fastcgi-mono-server4 /applications=/:"$app"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
+    LD_LIBRARY_PATH="$app/bin" fastcgi-mono-server4 /applications=/:"$site"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
     nginx -c "$run/nginx.conf" -p "$run" &
     # Ready once mono answers (nginx alone answers 502); the first request also compiles step 1.
     until [ "$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$port/ePEP/CaseInformation.aspx")" = 200 ]; do sleep 1; done
