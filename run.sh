@@ -6,7 +6,8 @@
 #   bash run.sh start [offline]
 #                        build, then serve the web app on 127.0.0.1 (port: EPEP_PORT, 8080 when unset)
 #                        with nginx and mono-fastcgi-server4 (on port + 2) until stopped (Ctrl-C); online,
-#                        the SQL Server stand-in listens on port + 1 and EPEP_USER (jsmith) is signed in
+#                        the SQL Server stand-in listens on port + 1 and EPEP_USER (jsmith) is signed in;
+#                        the saved cases are in EPEP_ONLINE_DB (.run/ePEP.online.db)
 set -euo pipefail
 cd "$(dirname "$0")"
 packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
@@ -45,9 +46,9 @@ start() {
     else
         # Online: the SQL Server stand-in on the next port, on a copy of the database that a
         # rebuild keeps (it holds the saved cases), and a signed-in SharePoint user.
-        local sqlport=$((port + 1)) user=${EPEP_USER:-jsmith}
-        [ -f .run/ePEP.online.db ] || cp 004_CALTETIAePEPData/bin/ePEP.db .run/ePEP.online.db
-        mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" .run/ePEP.online.db > "$run/sqlserver.log" 2>&1 &
+        local sqlport=$((port + 1)) user=${EPEP_USER:-jsmith} db=${EPEP_ONLINE_DB:-.run/ePEP.online.db}
+        [ -f "$db" ] || cp 004_CALTETIAePEPData/bin/ePEP.db "$db"
+        mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" "$db" > "$run/sqlserver.log" 2>&1 &
         printf '<appSettings>\n  <add key="Online" value="true" />\n  <add key="SharePointUser" value="%s" />\n</appSettings>\n' \
             "$user" > "$site/App_Data/Mode.config"
         local server="Data Source=127.0.0.1,$sqlport;Initial Catalog=ePEP;User ID=epep;Password=epep"

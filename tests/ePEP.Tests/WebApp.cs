@@ -15,17 +15,25 @@ namespace ePEP.Tests
     /// The web app in offline mode, started as the README starts it (run.sh serve offline) on free
     /// ports, for the tests of the "web" collection; stopped when they are done.
     /// </summary>
-    public sealed class WebApp : IDisposable
+    public class WebApp : IDisposable
     {
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../.."));
         readonly Process _server;
         public readonly string Url;
 
-        public WebApp()
+        public WebApp() : this("offline", null)
+        {
+        }
+
+        /// <summary>Online: the SQL Server stand-in on the given database, jsmith signed in.</summary>
+        protected WebApp(string mode, string onlineDatabase)
         {
             int port = FreePorts();
-            var start = new ProcessStartInfo("bash", "run.sh serve offline") { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true };
+            var start = new ProcessStartInfo("bash", "run.sh serve " + mode) { WorkingDirectory = Root, UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["EPEP_PORT"] = port.ToString();
+            start.EnvironmentVariables["EPEP_USER"] = "jsmith";
+            if (onlineDatabase != null)
+                start.EnvironmentVariables["EPEP_ONLINE_DB"] = onlineDatabase;
             _server = Process.Start(start);
             string line;
             while ((line = _server.StandardOutput.ReadLine()) != null && !line.Contains(" at http://"))
