@@ -592,10 +592,11 @@ namespace CALTETIA.ePEP.Business
             if (ProductionTable.Rows.Count == 0)
                 return 1;
 
+            // The ID column holds text, so the IDs are compared as numbers ("10" > "9").
             var query = from row in ProductionTable.AsEnumerable() 
-                        select row["CaseProductionStreamID"];
+                        select Convert.ToInt32(row["CaseProductionStreamID"]);
 
-            return Convert.ToInt32(query.Max()) + 1;
+            return query.Max() + 1;
         }
 
         public void SyncDistributionRow(int? CaseEnergyStreamID)

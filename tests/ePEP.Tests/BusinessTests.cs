@@ -102,6 +102,7 @@ namespace ePEP.Tests
             Assert.Equal(290.99925, (double)Row(savings, "SystemID", 10)["UsageSavings"], 6);
             Assert.Equal(61.416, (double)Row(savings, "SystemID", 11)["UsageSavings"], 6);
             Assert.Equal(0, (double)Row(savings, "SystemID", 13)["UsageSavings"]);
+            Assert.Equal("", Row(savings, "SystemID", 13)["OppScore"]);
 
             // Electricity (76.77 + 61.416) * 293.0711 * 1.29966; steam 290.99925 * 1,098.99 / 3,879.99
             // * 174.05; gas 290.99925 * 2,781 / 3,879.99 * 53.06 kg * 2.20462.

@@ -96,10 +96,12 @@ namespace ePEP.Tests
             return Read(_http.GetAsync(path).Result);
         }
 
-        /// <summary>Posts the page's form with the given fields changed ("name", value, ...).</summary>
+        /// <summary>Posts the page's form with the given fields changed ("name", value, ...). Encoded here, as
+        /// Mono's FormUrlEncodedContent refuses a value over 64 KB, which a page's view state can pass.</summary>
         public Browser Post(string target, string argument = "", params string[] changes)
         {
-            return Read(_http.PostAsync(Url, new FormUrlEncodedContent(Form(target, argument, changes))).Result);
+            string body = string.Join("&", Form(target, argument, changes).Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value)));
+            return Read(_http.PostAsync(Url, new StringContent(body, System.Text.Encoding.UTF8, "application/x-www-form-urlencoded")).Result);
         }
 
         public Browser Upload(string target, string fileField, string fileName, byte[] content)

@@ -10,7 +10,7 @@
     <script type="text/javascript" src="../node_modules/jquery.fancybox/source/jquery.fancybox.pack.js"></script>
 </head>
 <body>
-<form id="form1" runat="server">
+<form id="form1" runat="server" enctype="multipart/form-data">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <div class="Tooltip">
     <div id="offline"><asp:Literal ID="litToolTip00" runat="server" Text="<%$ Resources:EPEP_TooltipResource, Offline %>" /></div>

@@ -190,10 +190,11 @@ namespace CALTETIA.ePEP
         /// </summary>
         protected void btnNext_Click(object sender, EventArgs e)
         {
-            for (int i = 0; i < gridMaster.DetailRows.VisibleCount; i++)
+            for (int i = 0; i < gridMaster.VisibleRowCount; i++)
             {
                 var distroGrid = gridMaster.FindDetailRowTemplateControl(i, "gridEnergyDist") as ASPxGridView;
-                distroGrid.UpdateEdit();
+                if (distroGrid != null)
+                    distroGrid.UpdateEdit();
             }
             CurrentCaseXML = _currentCase.ConvertToXml();
             if (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly)

@@ -21,6 +21,9 @@ namespace CALTETIA.ePEP
         /// </summary>
         protected void Page_Init(object sender, EventArgs e)
         {
+            // Before the case is read: without one, the page goes back to step 1.
+            SessionExpiredRedirect();
+
             _currentCase = new CaseFile((int)CurrentCaseID, Username);
             _currentCase.LoadFromXml(CurrentCaseXML);
 
@@ -33,8 +36,6 @@ namespace CALTETIA.ePEP
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            SessionExpiredRedirect();
-            
             if (!IsPostBack)
             {
                 ScriptManager.RegisterStartupScript(Page, typeof(string), "ScrollUp", ScriptScrollToTop(),true);

@@ -177,12 +177,10 @@ namespace CALTETIA.ePEP.Controls
 		{
 			get
 			{
-				// When nothing is stored, a new empty instance is returned. Changes to it are lost
-				// unless it is assigned back.
+				// A new empty instance is stored when nothing is, so what callers set on it is kept.
 				if (this.ViewState["QnA_ClientSideEvents"] == null)
-					return new ClientSideEventList();
-				else
-					return (ClientSideEventList)this.ViewState["QnA_ClientSideEvents"];
+					this.ViewState["QnA_ClientSideEvents"] = new ClientSideEventList();
+				return (ClientSideEventList)this.ViewState["QnA_ClientSideEvents"];
 			}
 			set { this.ViewState["QnA_ClientSideEvents"] = value; }
 		}
@@ -194,12 +192,11 @@ namespace CALTETIA.ePEP.Controls
 		{
 			get
 			{
-				// When nothing is stored, a new instance with default settings is returned, so
-				// edits must be assigned back to persist.
+				// A new instance with default settings is stored when nothing is, so what callers
+				// set on it is kept.
 				if (this.ViewState["QnA_ValidationSettings"] == null)
-					return new ValidationSettings();
-				else
-					return (ValidationSettings)this.ViewState["QnA_ValidationSettings"];
+					this.ViewState["QnA_ValidationSettings"] = new ValidationSettings();
+				return (ValidationSettings)this.ViewState["QnA_ValidationSettings"];
 			}
 			set { this.ViewState["QnA_ValidationSettings"] = value; }
 		}
@@ -254,6 +251,10 @@ namespace CALTETIA.ePEP.Controls
 		public override void DataBind()
 		{
 			base.DataBind();
+			// Mono hooks a tag's data-binding expressions and its OnDataBinding handler in the
+			// order of its attribute table, so the page's handler may have read Tag, Type and
+			// PossibleAnswers before they were bound. Raised again, it sees them all.
+			OnDataBinding(EventArgs.Empty);
 			SetControlState();
 			BindPossibleAnswers();
 			BindAnswer();
