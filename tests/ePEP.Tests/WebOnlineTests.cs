@@ -82,6 +82,35 @@ namespace ePEP.Tests
         }
 
         [Fact]
+        public void EveryStepSavesTheCaseOnTheServer()
+        {
+            Browser b = WebStepsOneTwoTests.NewCase(_app, "Saved plant");
+            string id = CaseID("Saved plant").ToString();
+            Func<string, int> count = table => Convert.ToInt32(OnlineWebApp.Scalar("SELECT COUNT(*) FROM " + table + " WHERE CaseID = " + id));
+
+            // Industrial facilities stays ticked, as a new case has it.
+            b.Post("btnNext", "", "chkCA", "C", "chkPH", "C");
+            Assert.Equal(1, Convert.ToInt32(OnlineWebApp.Scalar("SELECT ProcessHeating FROM Case_Information WHERE CaseID = " + id)));
+            b.Post("btnNext", "", "rptGMQuestions$ctl02$ucQnA$rdAnswer", "203");
+            Assert.Equal("203", OnlineWebApp.Scalar("SELECT a.Answer FROM Case_Scorecard_Answer a JOIN Case_Scorecard c ON a.Case_Scorecard_ID = c.Case_Scorecard_ID WHERE a.Scorecard_Question_ID = 1303 AND c.Case_ID = " + id));
+
+            b.Post("gridProductInfo", "ADDNEW").Post("gridProductInfo", "UPDATEEDIT", "gridProductInfo$ef$txtProductionStreamName", "Line 1",
+                "gridProductInfo$ef$txtAverageQuantity", "1200", "gridProductInfo$ef$txtUnits", "ton", "gridProductInfo$ef$cbPeriod", "61");
+            b.Post("btnNext");
+            Assert.Equal(1, count("Case_Production_Stream"));
+
+            b.Post("gridEnergyStream", "ADDNEW").Post("gridEnergyStream", "UPDATEEDIT", "gridEnergyStream$ef$txtStreamName", "Grid",
+                "gridEnergyStream$ef$txtUsePerPeriod", "100000", "gridEnergyStream$ef$ddlPeriod", "62", "gridEnergyStream$ef$txtCostPerPeriod", "8000");
+            b.Post("btnNext");
+            Assert.Equal(1, count("Case_Energy_Stream"));
+            Assert.Equal(180000.0, OnlineWebApp.Scalar("SELECT CompressedAir FROM Case_Energy_Distribution WHERE CaseID = " + id));
+
+            b.Post("btnNext").Post("btnNext");
+            Assert.Equal(3, count("Case_Saving_Opportunity"));
+            Assert.EndsWith("/Report.aspx", b.Url.AbsolutePath);
+        }
+
+        [Fact]
         public void ReadOnlyCaseIsMarkedAndNeitherDeletedNorOverwritten()
         {
             Browser b = WebStepsOneTwoTests.NewCase(_app, "Locked plant");

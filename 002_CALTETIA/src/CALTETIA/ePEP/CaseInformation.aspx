@@ -48,7 +48,7 @@
                     <dx:ASPxLabel ID="lblReadOnlyCase" runat="server" Visible="false" CssClass="Error" Text="<%$ Resources:EPEP_CaseInformation, ReadOnly %>" />
                 </td>
                 <td>
-                    <dx:ASPxButton ID="btnModify" runat="server" Text="<%$ Resources:EPEP_CaseInformation, ButtonOpenCase %>" CausesValidation="false" OnClick="btnModify_Click" /><br />
+                    <dx:ASPxButton ID="btnModify" runat="server" Text="<%$ Resources:EPEP_CaseInformation, ButtonOpenCase %>" CausesValidation="false" OnClick="btnModify_Click" ClientSideEvents-Click="function(s,e){ loadMain.Show(); }" /><br />
                     <dx:ASPxButton ID="btnDelete" runat="server" Text="<%$ Resources:EPEP_CaseInformation, ButtonDelete %>" CausesValidation="false" OnClick="btnDelete_Click" /><br />
                     <dx:ASPxButton ID="btnCopy" runat="server" Text="<%$ Resources:EPEP_CaseInformation, ButtonCopy %>" CausesValidation="false" OnClick="btnCopy_Click" />
                 </td>
@@ -134,7 +134,7 @@
         </table>
         <div class="Buttons">
             <dx:ASPxButton ID="btnSaveXML" runat="server" Text="<%$ Resources:EPEP_CaseInformation, SaveToFile %>" ValidationGroup="CaseInfo" OnClick="btnSaveXML_Click" />
-            <dx:ASPxButton ID="btnSave" runat="server" Text="<%$ Resources:EPEP_CaseInformation, SaveAndContinue %>" ValidationGroup="CaseInfo" OnClick="btnSave_Click" />
+            <dx:ASPxButton ID="btnSave" runat="server" Text="<%$ Resources:EPEP_CaseInformation, SaveAndContinue %>" ValidationGroup="CaseInfo" OnClick="btnSave_Click" ClientSideEvents-Click="function(s,e){ if (ASPxClientEdit.ValidateGroup('CaseInfo')) loadMain.Show(); }" />
         </div>
     </asp:Panel>
 </ContentTemplate>
