@@ -35,7 +35,7 @@ namespace CALTETIA.ePEP.Data
             }
             // Disposing the reader closes its connection: online, unclosed readers empty the pool.
             using (sqldr)
-            if (sqldr.Read())
+            if (sqldr.Read() && !sqldr.IsDBNull(0))
             {
                 return Convert.ToDouble(sqldr["SHV"]);
             }

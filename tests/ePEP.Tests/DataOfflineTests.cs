@@ -60,6 +60,7 @@ namespace ePEP.Tests
         public void ReportAndScorecardQueriesReadTheirTables()
         {
             Assert.Equal(0.0012211, ReportLookups.Steam_Heating_Value(150, 380), 10);
+            Assert.Equal(0, ReportLookups.Steam_Heating_Value(700, 380));
             Assert.Equal(12.5, ReportLookups.GetSavingsByScorecard(1, 3, 60));
             Assert.Equal(0, ReportLookups.GetSavingsByScorecard(1, 13, 0));
 
