@@ -2,12 +2,13 @@
 # Builds, tests and starts ePEP.
 #   bash run.sh build    build every project
 #   bash run.sh test     build, then run all tests under Mono
-#   bash run.sh serve [offline]   the same without building (the web tests start the app this way)
 #   bash run.sh start [offline]
 #                        build, then serve the web app on 127.0.0.1 (port: EPEP_PORT, 8080 when unset)
 #                        with nginx and mono-fastcgi-server4 (on port + 2) until stopped (Ctrl-C); online,
 #                        the SQL Server stand-in listens on port + 1 and EPEP_USER (jsmith) is signed in;
 #                        the saved cases are in EPEP_ONLINE_DB (.run/ePEP.online.db)
+#   bash run.sh serve [offline]
+#                        the same without building (the web tests start the app this way)
 set -euo pipefail
 cd "$(dirname "$0")"
 packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
@@ -17,9 +18,7 @@ build() {
     # The reference database: schema and seed SQL, built into a SQLite file.
     mkdir -p 004_CALTETIAePEPData/bin
     rm -f 004_CALTETIAePEPData/bin/ePEP.db
-    for f in schema seed cases; do
-        [ ! -f "004_CALTETIAePEPData/sql/$f.sql" ] || sqlite3 -bail 004_CALTETIAePEPData/bin/ePEP.db < "004_CALTETIAePEPData/sql/$f.sql"
-    done
+    (cd 004_CALTETIAePEPData/sql && cat schema.sql seed.sql cases.sql) | sqlite3 -bail 004_CALTETIAePEPData/bin/ePEP.db
     # The pages' client script from the npm registry (jquery 1.8.3 lists node-only dependencies
     # with build scripts, which the browser build does not need).
     (cd 002_CALTETIA/src/CALTETIA && npm install --ignore-scripts --no-package-lock --no-audit --no-fund --loglevel=error)

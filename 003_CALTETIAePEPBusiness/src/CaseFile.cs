@@ -569,10 +569,11 @@ namespace CALTETIA.ePEP.Business
             if (SuppliedEnergy.Rows.Count == 0)
                 return 1;
 
+            // The ID column holds text, so the IDs are compared as numbers ("10" > "9").
             var query = from row in SuppliedEnergy.AsEnumerable()
-                        select row["CaseEnergyStreamID"];
+                        select Convert.ToInt32(row["CaseEnergyStreamID"]);
 
-            return Convert.ToInt32(query.Max()) + 1;
+            return query.Max() + 1;
         }
 
         public DataTable GetSingleDistroRow(int streamID)

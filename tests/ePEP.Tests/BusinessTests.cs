@@ -280,6 +280,10 @@ namespace ePEP.Tests
             AddStream(c, 4, 6, "Coal", 10, 83, 61, 900, 1.05, r => { r["FuelType"] = 4; r["HeatingValue"] = 24.93; r["HeatingValueUnitID"] = 90; });
             c.SyncDistributionRow(4);
             Assert.Equal(4.5, (double)Row(c.EnergyDistribution, "CaseEnergyStreamID", 4)["ProcessHeating"], 9);
+
+            // IDs are text in the table: after stream 10 comes 11, not 4.
+            Row(c.SuppliedEnergy, "CaseEnergyStreamID", 4)["CaseEnergyStreamID"] = "10";
+            Assert.Equal(11, c.GenerateStreamID());
         }
 
         [Fact]
