@@ -87,6 +87,13 @@ namespace ePEP.Tests
             b.Post("pnlCHP2", "CB|", Components, null, CHP + "ctl13$ucQnA$rdAnswer", "1");
             Assert.Contains("imported power cost", b.Text);
             Assert.Contains("condensing pressure", b.Text);
+
+            // Reset leaves no component ticked: only the questions of a fresh load show.
+            b.Post("btnResetCHP");
+            Assert.DoesNotContain("imported power cost", b.Text);
+            Assert.DoesNotContain("supplementary firing temperature", b.Text);
+            Assert.DoesNotContain("steam pressure levels", b.Text);
+            Assert.Contains("run at low load", b.Text);
         }
 
         [Fact]

@@ -307,6 +307,7 @@ namespace CALTETIA.ePEP
             _currentCase.CHPScorecard.ResetAnswers();
             rptCHPQuestions.DataSource = _currentCase.CHPScorecard.Questions;
             rptCHPQuestions.DataBind();
+            SetControlState();
 
             System.Web.UI.ScriptManager.RegisterStartupScript(Page, typeof(String), "collapseAllPanels", ScriptCollapsePanels(), true);
             System.Web.UI.ScriptManager.RegisterStartupScript(Page, typeof(String), "expandThisPanel", ScriptExpandPanel(divCHP.ClientID), true);

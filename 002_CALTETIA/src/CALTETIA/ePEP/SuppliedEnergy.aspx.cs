@@ -33,6 +33,9 @@ namespace CALTETIA.ePEP
 
 		protected void Page_Init(object sender, EventArgs e)
 		{
+			// Before the case is read: without one, the page goes back to step 1.
+			SessionExpiredRedirect();
+
 			//Pass Default Paramaters For Lookups
 			dsLookupPeriod.SelectParameters["ToolID"].DefaultValue = Data.Properties.Settings.Default.ToolID.ToString();
 			dsLookupFuel.SelectParameters["ToolID"].DefaultValue = Data.Properties.Settings.Default.ToolID.ToString();
@@ -67,8 +70,6 @@ namespace CALTETIA.ePEP
 
 		protected void Page_Load(object sender, EventArgs e)
 		{
-			SessionExpiredRedirect();
-
 			//Bind Javascript to grid callback
 
 			if (!IsPostBack)
