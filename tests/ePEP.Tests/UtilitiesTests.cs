@@ -27,6 +27,10 @@ namespace ePEP.Tests
             Assert.Equal("Case", back.DataSetName);
             Assert.Equal("7", back.Tables["Stream"].Rows[0]["ID"]);
             Assert.Equal("Boiler & <feed>", back.Tables["Stream"].Rows[0]["Name"]);
+
+            // Text written by an XmlWriter to a string declares UTF-16; its characters all come back.
+            back = XmlHelper.ConvertXmlToDataSet("<?xml version=\"1.0\" encoding=\"utf-16\"?><Case><Stream><Name>Chaudière Nº 2</Name></Stream></Case>");
+            Assert.Equal("Chaudière Nº 2", back.Tables["Stream"].Rows[0]["Name"]);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace ALMELIX.Utilities.Business
             {
                 // Host and credentials come from the application's mail configuration, since none
                 // are set here.
-                SmtpClient client = new SmtpClient();
+                using(SmtpClient client = new SmtpClient())
                 // Cc and Bcc each accept one address only; a list makes MailAddress throw, which
                 // makes the method return false.
                 using(MailMessage message = new MailMessage(From, To, Subject, Body))

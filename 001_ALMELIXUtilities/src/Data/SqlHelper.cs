@@ -48,6 +48,8 @@ namespace ALMELIX.Utilities.Data
 				//timeout to 120
 				myCommand.CommandTimeout = 120;
 
+				try
+				{
 				if (parameters != null)
 				{
 					foreach (SqlParameter p in parameters)
@@ -57,8 +59,6 @@ namespace ALMELIX.Utilities.Data
 				myCommand.CommandType = CommandType.StoredProcedure;
 
 				//Execute proper method per request type
-				try
-				{
 
 					// Any value other than Reader, DataSet or Scalar, including an undefined
 					// RequestType, runs as a non-query and returns null.
@@ -107,6 +107,8 @@ namespace ALMELIX.Utilities.Data
 					// finished with it here.
 					if (type != RequestType.Reader)
 						myConnection.Dispose();
+					// Detaches the caller's parameters, as ExecuteStatement does, so the list can be used again.
+					myCommand.Parameters.Clear();
 				}
 			}
 

@@ -48,6 +48,8 @@ namespace ALMELIX.Utilities.Data
                 // 120 seconds, longer than the library default, for slow procedures.
                 cmd.CommandTimeout = 120;
 
+                try
+                {
                 if(parameters != null)
                 {
                     // Parameter objects are attached to this command as given, so the same
@@ -58,8 +60,6 @@ namespace ALMELIX.Utilities.Data
 
                 cmd.CommandType = CommandType.StoredProcedure;
 
-                try
-                {
                     switch(type)
                     {
                         case RequestType.Reader:

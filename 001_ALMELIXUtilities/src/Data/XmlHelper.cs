@@ -33,9 +33,8 @@ namespace ALMELIX.Utilities.Data
         public static DataSet ConvertXmlToDataSet(string xml)
         {
             DataSet ds = new DataSet();
-            // Encoding.Default is the system ANSI code page, so characters outside it can be
-            // altered before parsing.
-            using(MemoryStream stream = new MemoryStream(Encoding.Default.GetBytes(xml)))
+            // Read as text, so every character comes through and an encoding declaration is ignored.
+            using(StringReader stream = new StringReader(xml))
             using(XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, IgnoreWhitespace = true }))
             {
                 ds.ReadXml(reader);
