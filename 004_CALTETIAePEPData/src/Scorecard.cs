@@ -230,10 +230,10 @@ namespace CALTETIA.ePEP.Data
 		                b.Scorecard_Question_ID Question_ID, b.Bound_Column_Name, e.Name Answer_Type, b.Answer_Domain, b.Default_Value,
 		                b.Possible_Score,
 		                coalesce(
-				                (select Question_Number from Scorecard_Question_Alt_Text where Culture_ID = NULL )
+				                (select Question_Number from Scorecard_Question_Alt_Text where Scorecard_Question_ID = b.Scorecard_Question_ID and Culture_ID = @CultureID)
 				                ,b.Question_Number) Question_Number,
 		                coalesce(
-				    (select Question from Scorecard_Question_Alt_Text where Culture_ID = NULL )
+				    (select Question from Scorecard_Question_Alt_Text where Scorecard_Question_ID = b.Scorecard_Question_ID and Culture_ID = @CultureID)
 				    ,b.Question) Question_Text,
 		                coalesce(d.Answer, ltrim(d.Answer_ID)) Answer,
 		                b.Has_Units, d.Unit_ID

@@ -69,6 +69,20 @@ namespace ePEP.Tests
             Assert.Equal(new object[] { 1304, "Multi Select", "MeteringID", 10.0 }, questions[3]);
             Assert.Equal(questions.Select(q => q[0]), Rows(Scorecard.GetScorecardQuestions(13, 1), "Question_ID").Select(r => r[0]));
 
+            // A question translated for a culture reads in that culture; the others keep their own text.
+            const string connection = "ePEPConnectionString";
+            ALMELIX.Utilities.Data.SqliteHelper.ExecuteNonQuery(connection, "INSERT INTO Scorecard_Question_Alt_Text VALUES (1304, 2, 4.5, 'Comptage')", null, CommandType.Text);
+            try
+            {
+                List<object[]> translated = Rows(Scorecard.GetScorecardQuestions(13, 2), "Question_ID", "Question_Number", "Question_Text");
+                Assert.Equal(new object[] { 1304, 4.5, "Comptage" }, translated[3]);
+                Assert.Equal(First(Scorecard.GetScorecardQuestions(13, 1), "Question_Text"), translated[0][2]);
+            }
+            finally
+            {
+                ALMELIX.Utilities.Data.SqliteHelper.ExecuteNonQuery(connection, "DELETE FROM Scorecard_Question_Alt_Text WHERE Culture_ID = 2", null, CommandType.Text);
+            }
+
             Assert.Equal(new object[] { 301, "One pressure level" }, Rows(Scorecard.GetPossibleAnswers("SteamGenerationLevels"), "AnswerID", "AnswerText")[0]);
             Assert.Equal(3, Rows(Scorecard.GetPossibleAnswers("SteamGenerationLevels", 1), "AnswerID").Count);
 
