@@ -189,9 +189,12 @@ namespace CALTETIA.ePEP.Business
         {
             using (IDataReader fuelReader = Data.Lookups.SingleFuel(Data.Properties.Settings.Default.ToolID, FuelTypeID))
             {
-                // If the fuel is not found, reading its columns fails. Read's result is not
-                // checked.
-                fuelReader.Read();
+                // A fuel that is not found has no CO2 factor either.
+                if (!fuelReader.Read())
+                {
+                    CO2Savings = 0;
+                    return false;
+                }
                 double? CO2Factor = Util.GetValueOrNull<double>(fuelReader["CO2_Savings_Factor"]);
                 int? CO2PerID = Util.GetValueOrNull<int>(fuelReader["CO2_Savings_Per_Unit_ID"]);
 

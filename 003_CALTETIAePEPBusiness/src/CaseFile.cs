@@ -302,7 +302,7 @@ namespace CALTETIA.ePEP.Business
             #region Step Two
             string step2XmlData = XmlHelper.GetXmlSubsection(xmlData, "ePEPStepTwo");
             if (!String.IsNullOrEmpty(step2XmlData)) 
-                using (MemoryStream stream = new MemoryStream(new ASCIIEncoding().GetBytes(step2XmlData)))
+                using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(step2XmlData)))
                     EnergySystems.ReadXml(stream);
             
             #endregion
@@ -363,14 +363,14 @@ namespace CALTETIA.ePEP.Business
             #region Step Four
             string step4XmlData = XmlHelper.GetXmlSubsection(xmlData, "ePEPStepFour");
             if (!String.IsNullOrEmpty(step4XmlData))
-                using (MemoryStream stream = new MemoryStream(new ASCIIEncoding().GetBytes(step4XmlData)))
+                using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(step4XmlData)))
                     ProductionTable.ReadXml(stream);            
             #endregion
 
             #region Step Five 
             string step5XmlData = XmlHelper.GetXmlSubsection(xmlData, "ePEPStepFive");
             if (!String.IsNullOrEmpty(step5XmlData))
-                using (MemoryStream stream = new MemoryStream(new ASCIIEncoding().GetBytes(step5XmlData)))
+                using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(step5XmlData)))
                     SuppliedEnergy.ReadXml(stream);
             
 
@@ -379,7 +379,7 @@ namespace CALTETIA.ePEP.Business
             #region Step six
             string step6XmlData = XmlHelper.GetXmlSubsection(xmlData, "ePEPStepSix");
             if (!String.IsNullOrEmpty(step6XmlData))
-                using (MemoryStream stream = new MemoryStream(new ASCIIEncoding().GetBytes(step6XmlData)))
+                using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(step6XmlData)))
                     EnergyDistribution.ReadXml(stream);
                        
             #endregion
@@ -388,7 +388,7 @@ namespace CALTETIA.ePEP.Business
             string step7XmlData = XmlHelper.GetXmlSubsection(xmlData, "ePEPStepSeven");
             if (!String.IsNullOrEmpty(step7XmlData))
             {
-                using (MemoryStream stream = new MemoryStream(new ASCIIEncoding().GetBytes(step7XmlData)))
+                using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(step7XmlData)))
                     SavingsOpportunities.ReadXml(stream);
                 
                 foreach (DataRow row in SavingsOpportunities.Rows)
@@ -1581,7 +1581,7 @@ namespace CALTETIA.ePEP.Business
                                     var heatValueVar = row["HeatingValue"].GetValueOrNull<double>();
                                     var heatingValueUnitIdVar = row["HeatingValueUnitID"].GetValueOrNull<int>();
                                     
-                                    if (Calculator.GetBaseUnit(unitVar.Value) != 76)
+                                    if (Calculator.GetBaseUnit(unitVar.Value) != 76 && heatingValueUnitIdVar != null && heatValueVar != null)
                                         row[EnergySystems.Columns[i].ColumnName] = Calculator.ComputeFuelUsage(unitVar.Value, useVar.Value, heatValueVar.Value, heatingValueUnitIdVar.Value);
                                     else
                                         row[EnergySystems.Columns[i].ColumnName] = Calculator.ConvertToBase(unitVar.Value, useVar.Value);
@@ -1627,7 +1627,7 @@ namespace CALTETIA.ePEP.Business
                             var heatValueVar = row["HeatingValue"].GetValueOrNull<double>();
                             var heatingValueUnitIdVar = row["HeatingValueUnitID"].GetValueOrNull<int>();
                             
-                            if (Calculator.GetBaseUnit(unitVar.Value) != 76)
+                            if (Calculator.GetBaseUnit(unitVar.Value) != 76 && heatingValueUnitIdVar != null && heatValueVar != null)
                                 row["TotalAnnualQuantity"] = Calculator.ComputeFuelUsage(unitVar.Value, totalAnnual.Value, heatValueVar.Value, heatingValueUnitIdVar.Value);
                             else
                                 row["TotalAnnualQuantity"] = Calculator.ConvertToBase(unitVar.Value, totalAnnual.Value);

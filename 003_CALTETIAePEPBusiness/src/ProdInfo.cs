@@ -52,10 +52,8 @@ namespace CALTETIA.ePEP.Business
             {
                 return ProdTable;
             }
-            // The text is encoded as ASCII, so any character outside ASCII becomes '?' before
-            // ReadXml sees it. ReadXml merges rows into the existing table instead of replacing
-            // them.
-            using (Stream s = new MemoryStream(new ASCIIEncoding().GetBytes(productionStream)))
+            // ReadXml merges rows into the existing table instead of replacing them.
+            using (Stream s = new MemoryStream(new UTF8Encoding().GetBytes(productionStream)))
             {
                 this.ProdTable.ReadXml(s);
             }
@@ -81,7 +79,7 @@ namespace CALTETIA.ePEP.Business
                 theRow["ProductName"] = ProductName;
                 theRow["AverageQuantity"] = AverageQuantity;
                 theRow["Units"] = units;
-                theRow["PeriodID"] = periodID;
+                theRow["PeriodID"] = (object)periodID ?? DBNull.Value;
                 if (percentConsumption != null)
                 {
                     theRow["PercentConsumption"] = percentConsumption;
@@ -101,7 +99,7 @@ namespace CALTETIA.ePEP.Business
                 newRow["ProductName"] = ProductName;
                 newRow["AverageQuantity"] = AverageQuantity;
                 newRow["Units"] = units;
-                newRow["PeriodID"] = periodID;
+                newRow["PeriodID"] = (object)periodID ?? DBNull.Value;
                 // On a new row, a null percentage is simply left unset, which leaves the column as
                 // DBNull.
                 if (percentConsumption != null) newRow["PercentConsumption"] = percentConsumption;

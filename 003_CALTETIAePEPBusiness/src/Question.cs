@@ -169,6 +169,24 @@ namespace CALTETIA.ePEP.Business
         #region ISerializable Members
 
         /// <summary>
+        /// Reads back what GetObjectData wrote; PossibleAnswers starts empty, as in the other
+        /// constructors.
+        /// </summary>
+        protected Question(SerializationInfo info, StreamingContext context)
+        {
+            this.ID = info.GetInt32("ID");
+            this.TitleText = info.GetString("TitleText");
+            this.QuestionText = info.GetString("QuestionText");
+            this.Tag = info.GetString("Tag");
+            this.Answer = info.GetValue("Answer", typeof(object));
+            this.DisplayOrder = info.GetDouble("DisplayOrder");
+            this.Type = (AnswerType)info.GetValue("Type", typeof(AnswerType));
+            this.TotalWeight = info.GetDouble("TotalWeight");
+            this.IsChild = info.GetBoolean("IsChild");
+            this.PossibleAnswers = new List<Answer>();
+        }
+
+        /// <summary>
         /// Answer is written as a plain object, so whatever it holds (a List&lt;string&gt; for
         /// check boxes, a database value otherwise) must itself be serializable or this call fails.
         /// </summary>

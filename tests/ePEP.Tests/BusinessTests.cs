@@ -132,6 +132,11 @@ namespace ePEP.Tests
             Assert.Equal("30", production.Rows[1]["PercentConsumption"]);
             Assert.Equal(6, (double)production.Rows[1]["UsePerUnit"]);
             Assert.Equal("1", production.Rows[2]["ConsumptionCalculated"]);
+
+            // A stream saved with no period keeps it empty.
+            ProdInfo p = new ProdInfo();
+            p.UpdateRow(0, 4, 4, "Line D", "Foil", 10, "t", null, null);
+            Assert.Equal(DBNull.Value, p.ProdTable.Rows[0]["PeriodID"]);
         }
 
         [Fact]
@@ -167,6 +172,15 @@ namespace ePEP.Tests
             // Therms are energy (base unit 76): converted directly, the heating value unused.
             c.SuppliedEnergy.Rows[0]["UsePerPeriodUnitID"] = 77;
             Assert.Equal(10, (double)c.CalculateAnnualValues().Rows[0]["AnnualUsage"], 9);
+
+            // Gas without a heating value is taken as given by the savings, as by the annual values:
+            // process heating gets 45 % of 6,000,000 cf plus 1,098.99 MMBtu of steam, and saves 7.5 %.
+            CaseFile typed = TypedInCase();
+            DataRow gas = Row(typed.SuppliedEnergy, "CaseEnergyStreamID", 2);
+            gas["HeatingValue"] = DBNull.Value;
+            gas["HeatingValueUnitID"] = DBNull.Value;
+            Assert.Equal(6000000, (double)typed.CalculateAnnualValues().Rows[1]["AnnualUsage"], 6);
+            Assert.Equal(0.075 * (2700000 + 1098.99), (double)Row(typed.CalculateSavings(), "SystemID", 10)["UsageSavings"], 2);
         }
 
         [Fact]
@@ -260,6 +274,17 @@ namespace ePEP.Tests
             Assert.Equal(180000, (double)Row(back.EnergyDistribution, "CaseEnergyStreamID", 1)["CompressedAir"]);
             Assert.Equal((int)Savings.Low, back.SavingsOpportunities.Rows[0]["SavingOpportunityScore"]);
             Assert.Equal(c.CalculateSavings().Rows.Cast<DataRow>().Select(r => r["UsageSavings"]), back.CalculateSavings().Rows.Cast<DataRow>().Select(r => r["UsageSavings"]));
+
+            // A question also comes back through binary serialization, with its answer.
+            var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            using (var stream = new System.IO.MemoryStream())
+            {
+                formatter.Serialize(stream, new Question(1302, "Is energy metered?", 2, Question.AnswerType.YesNo, "1"));
+                stream.Position = 0;
+                Question question = (Question)formatter.Deserialize(stream);
+                Assert.Equal(new object[] { 1302, "Is energy metered?", 2.0, Question.AnswerType.YesNo, "1" },
+                    new object[] { question.ID, question.QuestionText, question.DisplayOrder, question.Type, question.Answer });
+            }
         }
 
         [Fact]
