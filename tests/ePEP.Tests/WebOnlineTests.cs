@@ -76,6 +76,8 @@ namespace ePEP.Tests
             int copy = CaseID("Online plant");
             Assert.NotEqual(id, copy);
             Assert.Equal(2, Regex.Matches(b.Html, ">Online plant<").Count);
+            // Delete with no case picked deletes nothing.
+            Assert.Equal(2, Regex.Matches(new Browser(_app).Get("/").Post("btnDelete").Html, ">Online plant<").Count);
             b.Post("btnDelete", "", "lbExistingCases", copy.ToString());
             Assert.Equal(1, Regex.Matches(b.Html, ">Online plant<").Count);
             Assert.Equal(id, CaseID("Online plant"));

@@ -179,8 +179,9 @@ namespace CALTETIA.ePEP
             if (ApplicationOnline && LoggedIn)
             {
                 int? selectedCaseID = Util.GetValueOrNull<int>(lbExistingCases.Value);
-                // Read-only cases are never deleted, even when the button is shown.
-                bool caseReadOnly = String.Equals("1", lbExistingCases.SelectedItem.GetValue("ReadOnly").ToString());
+                // Read-only cases are never deleted, even when the button is shown; with no case
+                // picked there is nothing to delete.
+                bool caseReadOnly = lbExistingCases.SelectedItem != null && String.Equals("1", lbExistingCases.SelectedItem.GetValue("ReadOnly").ToString());
                 if (selectedCaseID.HasValue && !caseReadOnly)
                 {
                     Data.CaseInformation.DeleteCase(Data.Properties.Settings.Default.ToolID, selectedCaseID.Value);

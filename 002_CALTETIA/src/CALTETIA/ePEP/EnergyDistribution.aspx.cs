@@ -275,9 +275,8 @@ namespace CALTETIA.ePEP
                 txtSGEPercent.Value = (SystemSelected("SteamGenerationEquipment") ? CalculatePercent(distroRowset[0]["SteamGeneration"], distroRowset[0]["TotalAnnualQuantity"]) : 0);
 
                 double? totalAnnualUsage = distroRowset[0]["TotalAnnualQuantity"].GetValueOrNull<double>();
-                // Here the total has .Value taken without a check, so a null TotalAnnualQuantity
-                // throws.
-                RecalculateRemainder(cbpnlEditor, totalAnnualUsage.Value);
+                // A stream with no total counts as 0, so its boxes are shown with nothing shared out.
+                RecalculateRemainder(cbpnlEditor, totalAnnualUsage.GetValueOrDefault());
             }
             else
             {

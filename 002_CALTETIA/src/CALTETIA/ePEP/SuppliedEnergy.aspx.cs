@@ -834,8 +834,8 @@ namespace CALTETIA.ePEP
                     row["SteamGeneration"] = 0;
 
                 //adds all of the current checked boxes up and subtracts the total to
-                //figure out what the "other" field should be
-                row["Other"] = row["TotalAnnualQuantity"].GetValueOrNull<double>()
+                //figure out what the "other" field should be; with a share or the total unknown, so is "other"
+                row["Other"] = (object)(row["TotalAnnualQuantity"].GetValueOrNull<double>()
                                         - (row["CombinedHeatAndPower"].GetValueOrNull<double>() + 
                                            row["CompressedAir"].GetValueOrNull<double>() +
                                            row["ElectrochemicalProcesses"].GetValueOrNull<double>() +
@@ -846,7 +846,7 @@ namespace CALTETIA.ePEP
                                            row["ProcessCooling"].GetValueOrNull<double>() +
                                            row["ProcessHeating"].GetValueOrNull<double>() +
                                            row["Pumps"].GetValueOrNull<double>() +
-                                           row["SteamGeneration"].GetValueOrNull<double>());
+                                           row["SteamGeneration"].GetValueOrNull<double>())) ?? DBNull.Value;
             }
         }
 
