@@ -133,6 +133,10 @@ namespace ePEP.Tests
             Assert.Equal(6, (double)production.Rows[1]["UsePerUnit"]);
             Assert.Equal("1", production.Rows[2]["ConsumptionCalculated"]);
 
+            // IDs are text in the table: after stream 10 comes 11, not 3.
+            c.ProductionTable.Rows[2]["CaseProductionStreamID"] = "10";
+            Assert.Equal(11, c.GenerateProductionStreamID());
+
             // A stream saved with no period keeps it empty.
             ProdInfo p = new ProdInfo();
             p.UpdateRow(0, 4, 4, "Line D", "Foil", 10, "t", null, null);
