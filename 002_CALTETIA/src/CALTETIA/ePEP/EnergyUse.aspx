@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="Section_3_EnergyUse.aspx.cs" Inherits="CALTETIA.ePEP.EnergyUse" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="EnergyUse.aspx.cs" Inherits="CALTETIA.ePEP.EnergyUse" %>
 <%@ Register Src="Controls/StepNavigator.ascx" TagName="StepNavigator" TagPrefix="uc" %>
 <%@ Register Src="Controls/CaseInfoDisplay.ascx" TagName="CaseInfoDisplay" TagPrefix="uc" %>
 <!DOCTYPE html>
