@@ -22,7 +22,7 @@ namespace CALTETIA.ePEP.Data
         /// </summary>
         public static int GetOpportunityByScore(int ScorecardID, double Score)
         {
-            object tmp;
+            object result;
             // A band includes its Low_Score and excludes its High_Score. With bands 0–50 and
             // 50–75, a score of 50 falls in the second band, and a score of 75 falls in neither.
             // MIN returns a single ID even if bands overlap. It returns NULL when no band matches.
@@ -37,23 +37,23 @@ namespace CALTETIA.ePEP.Data
                 List<SqlParameter> Params = new List<SqlParameter>();
                 Params.Add(ALMELIX.Utilities.Data.SqlHelper.ConvertToParameter("@ScorecardID", ScorecardID));
                 Params.Add(ALMELIX.Utilities.Data.SqlHelper.ConvertToParameter("@Score", Score));
-                tmp = ALMELIX.Utilities.Data.SqlHelper.ExecuteScalar(CALTETIA.ePEP.Data.Properties.Settings.Default.ConnectionStringName, SQL, Params, CommandType.Text);
+                result = ALMELIX.Utilities.Data.SqlHelper.ExecuteScalar(CALTETIA.ePEP.Data.Properties.Settings.Default.ConnectionStringName, SQL, Params, CommandType.Text);
             }
             else
             {
                 List<SQLiteParameter> Params = new List<SQLiteParameter>();
                 Params.Add(ALMELIX.Utilities.Data.SqliteHelper.ConvertToParameter("@ScorecardID", ScorecardID));
                 Params.Add(ALMELIX.Utilities.Data.SqliteHelper.ConvertToParameter("@Score", Score));
-                tmp = ALMELIX.Utilities.Data.SqliteHelper.ExecuteScalar(CALTETIA.ePEP.Data.Properties.Settings.Default.ConnectionStringName, SQL, Params, CommandType.Text);
+                result = ALMELIX.Utilities.Data.SqliteHelper.ExecuteScalar(CALTETIA.ePEP.Data.Properties.Settings.Default.ConnectionStringName, SQL, Params, CommandType.Text);
             }
             // ExecuteScalar yields a null or DBNull result when MIN finds no rows. Both cases fall
             // through to -1.
-            if (tmp != null)
+            if (result != null)
             {
-                int? tmpVal = ALMELIX.Utilities.Business.Util.GetValueOrNull<int>(tmp);
-                if (tmpVal.HasValue)
+                int? opportunityID = ALMELIX.Utilities.Business.Util.GetValueOrNull<int>(result);
+                if (opportunityID.HasValue)
                 {
-                    return tmpVal.Value;
+                    return opportunityID.Value;
                 }
             }
             // -1 is the "no opportunity" result, so callers must check for it before using the

@@ -325,8 +325,7 @@ namespace ALMELIX.Utilities.Data
 
         public static SQLiteParameter ConvertToDirectionParameter(string name, object value, DbType dbtype, ParameterDirection direction)
         {
-            // The cast is redundant, since ConvertToParameter already returns SQLiteParameter.
-            SQLiteParameter param = (SQLiteParameter)ConvertToParameter(name, value);
+            SQLiteParameter param = ConvertToParameter(name, value);
             param.Direction = direction;
             // Setting DbType after the value overrides the type the provider inferred from the
             // value.
@@ -339,7 +338,7 @@ namespace ALMELIX.Utilities.Data
         /// </summary>
         public static SQLiteParameter ConvertToDirectionParameter(string name, object value, SqlDbType dbtype, ParameterDirection direction)
         {
-            SQLiteParameter param = (SQLiteParameter)ConvertToParameter(name, value);
+            SQLiteParameter param = ConvertToParameter(name, value);
             param.Direction = direction;
             return param;
         }

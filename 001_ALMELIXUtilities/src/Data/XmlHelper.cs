@@ -146,8 +146,7 @@ namespace ALMELIX.Utilities.Data
 
                 if(child.Attributes != null)
                 {
-                    // Attributes must actually be a List<XAttribute>, or the cast throws.
-                    foreach(XAttribute attribute in (List<XAttribute>)child.Attributes)
+                    foreach(XAttribute attribute in child.Attributes)
                         xml.AppendFormat(" {0}=\"{1}\"", attribute.Name.LocalName, EscapeXmlChars(attribute.Value));
                 }
 
