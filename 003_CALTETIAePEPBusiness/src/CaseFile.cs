@@ -636,12 +636,12 @@ namespace CALTETIA.ePEP.Business
                     dRow["Pumps"] = 0;
                     dRow["SteamGeneration"] = 0;
                     dRow["Other"] = 0;
-                    double? u = suppliedRow["UsePerPeriod"].GetValueOrNull<double>();
-                    int? n = suppliedRow["Period"].GetValueOrNull<int>();
+                    double? usePerPeriod = suppliedRow["UsePerPeriod"].GetValueOrNull<double>();
+                    int? period = suppliedRow["Period"].GetValueOrNull<int>();
 
-                    if (u != null && n != null)
+                    if (usePerPeriod != null && period != null)
                     {
-                        double total = Calculator.ConvertToBase(n.Value, u.Value);
+                        double total = Calculator.ConvertToBase(period.Value, usePerPeriod.Value);
                         dRow["TotalAnnualQuantity"] = total;
 
                         using (IDataReader reader = CaseInformation.SelectDefaultDistributionsCrosstab(
@@ -704,12 +704,12 @@ namespace CALTETIA.ePEP.Business
                     dRow["SteamGeneration"] = 0;
                     dRow["Other"] = 0;
 
-                    int? n = suppliedRow["Period"].GetValueOrNull<int>();
-                    double? u = suppliedRow["UsePerPeriod"].GetValueOrNull<double>();
+                    int? period = suppliedRow["Period"].GetValueOrNull<int>();
+                    double? usePerPeriod = suppliedRow["UsePerPeriod"].GetValueOrNull<double>();
 
-                    if (u != null && n != null)
+                    if (usePerPeriod != null && period != null)
                     {
-                        double total = Calculator.ConvertToBase(n.Value, u.Value);
+                        double total = Calculator.ConvertToBase(period.Value, usePerPeriod.Value);
                         dRow["TotalAnnualQuantity"] = total;
 
                         using (IDataReader reader = CaseInformation.SelectDefaultDistributionsCrosstab(
@@ -856,9 +856,7 @@ namespace CALTETIA.ePEP.Business
                 foreach (DataRow row in SavingsOpportunities.Rows)
                 {
                     var systemIDRow = row["EnergyUseSystemID"].GetValueOrNull<int>();
-                    int sys = systemID;
-
-                    if (systemIDRow == sys && systemIDRow != null)
+                    if (systemIDRow == systemID && systemIDRow != null)
                     {
                         var scoreVal = row["SavingOpportunityScore"].GetValueOrNull<int>();
                         if (scoreVal != null)
@@ -866,15 +864,15 @@ namespace CALTETIA.ePEP.Business
                             switch (scoreVal.GetValueOrDefault())
                             {
                                 //high
-                                case 346:
+                                case (int)Savings.High:
                                     result = 0;
                                     break;
                                 //medium
-                                case 347:
+                                case (int)Savings.Medium:
                                     result = 50;
                                     break;
                                 //low
-                                case 348:
+                                case (int)Savings.Low:
                                     result = 99;
                                     break;
                                 default:
@@ -898,10 +896,9 @@ namespace CALTETIA.ePEP.Business
             {
                 DataRow energySystems = EnergySystems.Rows[0];
 
-                System.Nullable<int> v = default(System.Nullable<int>);
-                v = energySystems["CombinedHeatAndPower"].GetValueOrNull<int>();
+                int? systemFlag = energySystems["CombinedHeatAndPower"].GetValueOrNull<int>();
                 
-                if (v != null && v.Value == (int)TrueFalseOptions.True) //CHP
+                if (systemFlag != null && systemFlag.Value == (int)TrueFalseOptions.True) //CHP
                 {
                     if (CHPScorecard.HasAnswers())
                     {
@@ -914,8 +911,8 @@ namespace CALTETIA.ePEP.Business
                     
                 }
 
-                v = energySystems["CompressedAir"].GetValueOrNull<int>();
-                if (v != null && v.Value == (int)TrueFalseOptions.True) //Compressed air
+                systemFlag = energySystems["CompressedAir"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.Value == (int)TrueFalseOptions.True) //Compressed air
                 {
                     if (CompressedAirScorecard.HasAnswers())
                     {
@@ -927,8 +924,8 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = energySystems["ProcessCooling"].GetValueOrNull<int>();
-                if (v != null && v.Value == (int)TrueFalseOptions.True) //Process Cooling
+                systemFlag = energySystems["ProcessCooling"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.Value == (int)TrueFalseOptions.True) //Process Cooling
                 {
                     if (ProcessCoolingScorecard.HasAnswers())
                     {
@@ -940,8 +937,8 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = energySystems["ProcessHeating"].GetValueOrNull<int>();
-                if (v != null && v.Value == (int)TrueFalseOptions.True) //Process Heating
+                systemFlag = energySystems["ProcessHeating"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.Value == (int)TrueFalseOptions.True) //Process Heating
                 {
                     if (ProcessHeatingScorecard.HasAnswers())
                     {
@@ -953,8 +950,8 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = energySystems["Pumps"].GetValueOrNull<int>();
-                if (v != null && v.Value == (int)TrueFalseOptions.True) //Pumps
+                systemFlag = energySystems["Pumps"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.Value == (int)TrueFalseOptions.True) //Pumps
                 {
                     if (PumpsScorecard.HasAnswers())
                     {
@@ -966,8 +963,8 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = energySystems["SteamGenerationEquipment"].GetValueOrNull<int>();
-                if (v != null && v.Value == (int)TrueFalseOptions.True) //Steam Generation Equipment
+                systemFlag = energySystems["SteamGenerationEquipment"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.Value == (int)TrueFalseOptions.True) //Steam Generation Equipment
                 {
                     if (SteamGenerationScorecard.HasAnswers())
                     {
@@ -991,11 +988,10 @@ namespace CALTETIA.ePEP.Business
 
                 DataRow systemRow = EnergySystems.Rows[0];
 
-                System.Nullable<int> v = default(System.Nullable<int>);
-                v = systemRow["CombinedHeatAndPower"].GetValueOrNull<int>();
+                int? systemFlag = systemRow["CombinedHeatAndPower"].GetValueOrNull<int>();
                     
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True 
-                    && v != null
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True 
+                    && systemFlag != null
                     && !CHPScorecard.HasAnswers())
                 {//CHP
                         if(SavingsOpportunities.Select("EnergyUseSystemID = 2").Count() > 0)
@@ -1014,9 +1010,9 @@ namespace CALTETIA.ePEP.Business
                         }
                 }
 
-                v = systemRow["CompressedAir"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True &&
-                    v != null &&
+                systemFlag = systemRow["CompressedAir"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True &&
+                    systemFlag != null &&
                     !CompressedAirScorecard.HasAnswers())
                 {//Compressed air
                         if(SavingsOpportunities.Select("EnergyUseSystemID = 3").Count() > 0)
@@ -1035,9 +1031,9 @@ namespace CALTETIA.ePEP.Business
                         }
                 }
 
-                v = systemRow["ElectrochemicalProcesses"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True
-                    && v != null)
+                systemFlag = systemRow["ElectrochemicalProcesses"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True
+                    && systemFlag != null)
                 {
                     if(SavingsOpportunities.Select("EnergyUseSystemID = 4").Count() > 0)
                     {
@@ -1056,9 +1052,9 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = systemRow["IndustrialFacilities"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True
-                    && v != null)
+                systemFlag = systemRow["IndustrialFacilities"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True
+                    && systemFlag != null)
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 5").Count() > 0)
                     {
@@ -1076,9 +1072,9 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = systemRow["FansAndBlowers"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True
-                    && v != null)
+                systemFlag = systemRow["FansAndBlowers"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True
+                    && systemFlag != null)
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 6").Count() > 0)
                     {
@@ -1097,9 +1093,9 @@ namespace CALTETIA.ePEP.Business
                    
                 }
 
-                v = systemRow["MaterialsHandling"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True
-                    && v != null)
+                systemFlag = systemRow["MaterialsHandling"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True
+                    && systemFlag != null)
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 7").Count() > 0)
                     {
@@ -1117,9 +1113,9 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = systemRow["MaterialsProcessing"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True
-                    && v != null)
+                systemFlag = systemRow["MaterialsProcessing"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True
+                    && systemFlag != null)
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 8").Count() > 0)
                     {
@@ -1137,9 +1133,9 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = systemRow["ProcessCooling"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True &&
-                    v != null &&
+                systemFlag = systemRow["ProcessCooling"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True &&
+                    systemFlag != null &&
                     !ProcessCoolingScorecard.HasAnswers())
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 9").Count() > 0)
@@ -1158,9 +1154,9 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = systemRow["ProcessHeating"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True &&
-                    v != null &&
+                systemFlag = systemRow["ProcessHeating"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True &&
+                    systemFlag != null &&
                     !ProcessHeatingScorecard.HasAnswers())
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 10").Count() > 0)
@@ -1180,9 +1176,9 @@ namespace CALTETIA.ePEP.Business
                    
                 }
 
-                v = systemRow["Pumps"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True &&
-                    v != null &&
+                systemFlag = systemRow["Pumps"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True &&
+                    systemFlag != null &&
                     !PumpsScorecard.HasAnswers())
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 11").Count() > 0)
@@ -1201,9 +1197,9 @@ namespace CALTETIA.ePEP.Business
                     }
                 }
 
-                v = systemRow["SteamGenerationEquipment"].GetValueOrNull<int>();
-                if (v != null && v.GetValueOrDefault() == (int)TrueFalseOptions.True &&
-                    v != null &&
+                systemFlag = systemRow["SteamGenerationEquipment"].GetValueOrNull<int>();
+                if (systemFlag != null && systemFlag.GetValueOrDefault() == (int)TrueFalseOptions.True &&
+                    systemFlag != null &&
                     !SteamGenerationScorecard.HasAnswers())
                 {
                     if (SavingsOpportunities.Select("EnergyUseSystemID = 12").Count() > 0)
@@ -1410,7 +1406,7 @@ namespace CALTETIA.ePEP.Business
                     if (totalUsageKnown == null)
                         totalUsageKnown = 0.0;
 
-                    double totalUsageUnknown = 100.0 - (double)totalUsageKnown.Value;
+                    double totalUsageUnknown = 100.0 - totalUsageKnown.Value;
 
                     if (totalUsageUnknown < 0.0)
                         totalUsageUnknown = 0;
@@ -1461,7 +1457,7 @@ namespace CALTETIA.ePEP.Business
                 int usePerPeriodID = (int)row["UsePerPeriodUnitID"];
                 double costPerPeriod = (double)row["CostPerPeriod"];
                 double usePerPeriod = (double)row["UsePerPeriod"];
-                double sourceFacto = (double)row["SourceEnergyFactor"];
+                double sourceFactor = (double)row["SourceEnergyFactor"];
 
                 switch ((int)row["EnergyStreamTypeID"])
                 {
@@ -1470,7 +1466,7 @@ namespace CALTETIA.ePEP.Business
                         double tempUsage = Calculator.ConvertToBase(period, usePerPeriod);
                         tempUsage = Calculator.ConvertToBase(usePerPeriodID, tempUsage);
                         elecUsage += tempUsage;
-                        elecPrim += Calculator.ConvertEnergyPrimary(tempUsage, sourceFacto);
+                        elecPrim += Calculator.ConvertEnergyPrimary(tempUsage, sourceFactor);
 
                         break;
                     case 6: //fuel
@@ -1488,7 +1484,7 @@ namespace CALTETIA.ePEP.Business
                             tempFuelUsage = Calculator.ConvertToBase(usePerPeriodID, tempFuelUsage);
 
                         fuelUsage += tempFuelUsage;
-                        fuelPrim += Calculator.ConvertEnergyPrimary(tempFuelUsage, sourceFacto);
+                        fuelPrim += Calculator.ConvertEnergyPrimary(tempFuelUsage, sourceFactor);
 
                         break;
                     case 7: //steam
@@ -1512,7 +1508,7 @@ namespace CALTETIA.ePEP.Business
                             tempSteamUsage = Calculator.ConvertToBase(usePerPeriodID, tempSteamUsage);
 
                         steamUsage += tempSteamUsage;
-                        steamPrim += Calculator.ConvertEnergyPrimary(tempSteamUsage, sourceFacto);
+                        steamPrim += Calculator.ConvertEnergyPrimary(tempSteamUsage, sourceFactor);
 
                         break;
                 }
@@ -1679,8 +1675,8 @@ namespace CALTETIA.ePEP.Business
             retVal.Columns.Add("SystemName");
             retVal.Columns.Add("SystemID");
             retVal.Columns.Add("TotalUsage", typeof(double));
-            retVal.Columns.Add("PercentSavings", (Nullable.GetUnderlyingType(typeof(double?)) ?? typeof(double?)));
-            retVal.Columns.Add("UsageSavings", (Nullable.GetUnderlyingType(typeof(double?)) ?? typeof(double?)));
+            retVal.Columns.Add("PercentSavings", typeof(double));
+            retVal.Columns.Add("UsageSavings", typeof(double));
             retVal.Columns.Add("CostSavings", typeof(double));
             retVal.Columns.Add("OppScore");
             retVal.Columns.Add("NormalScore",typeof(double));
@@ -2095,7 +2091,7 @@ namespace CALTETIA.ePEP.Business
                     FillRow(ref retVal, ref mergeTable, "SteamGenerationEquipment", 12, Steam_Gen_score, SteamGenerationScorecard.ID, oppScore);
                 }
                 //Other
-                FillRow(ref retVal, ref mergeTable, "Other", 13, 0, 0, 349); 
+                FillRow(ref retVal, ref mergeTable, "Other", 13, 0, 0, (int)Savings.None); 
                 
             }
             return retVal;
@@ -2124,14 +2120,14 @@ namespace CALTETIA.ePEP.Business
 
             DataRow[] fuelRows = mergeTable.Select("EnergyStreamTypeID = 6");
 
-            DataTable Savings = CalculateSavings();
+            DataTable savingsTable = CalculateSavings();
 
             double elecCO2 = 0;
             double steamCO2 = 0;
             double fuelCO2 = 0;
             bool FuelError = false;
 
-            foreach (DataRow saving in Savings.Rows)
+            foreach (DataRow saving in savingsTable.Rows)
             {
                 double? elecTotal = mergeTable.Compute("Sum(" + Convert.ToString(saving["SystemName"]) + ")", "EnergyStreamTypeID = 5").GetValueOrNull<double>();
                 double? steamTotal = mergeTable.Compute("Sum(" + Convert.ToString(saving["SystemName"]) + ")", "EnergyStreamTypeID = 7").GetValueOrNull<double>();
@@ -2142,8 +2138,8 @@ namespace CALTETIA.ePEP.Business
 
                 if (totalSystem != null && totalSystem.Value > 0.0)
                 {
-                    double elecPerc = (elecTotal != null ? elecTotal.Value : 0.0) / (double)totalSystem.Value;
-                    double steamPerc = (steamTotal != null ? steamTotal.Value : 0.0) / (double)totalSystem.Value;
+                    double elecPerc = (elecTotal != null ? elecTotal.Value : 0.0) / totalSystem.Value;
+                    double steamPerc = (steamTotal != null ? steamTotal.Value : 0.0) / totalSystem.Value;
 
                     elecCO2 += SavingsValue * elecPerc;
                     steamCO2 += SavingsValue * steamPerc;
@@ -2158,10 +2154,10 @@ namespace CALTETIA.ePEP.Business
 
                             if (fuelTotal != null && fuelType != null)
                             {
-                                double fuelPercent = (fuelTotal != null ? fuelTotal.Value : 0.0) / (double)totalSystem.Value;
+                                double fuelPercent = (fuelTotal != null ? fuelTotal.Value : 0.0) / totalSystem.Value;
                                 double nextFuel = 0.0;
 
-                                double trySavingVal = (double)(SavingsValue * fuelPercent);
+                                double trySavingVal = SavingsValue * fuelPercent;
 
                                 FuelError = FuelError || !Calculator.ComputeFuelSavingsCO2(trySavingVal, fuelType.Value, out nextFuel);
 
@@ -2187,44 +2183,44 @@ namespace CALTETIA.ePEP.Business
 
             foreach (DataRow row in mergeTable.Rows)
             {
-                var test = row[systemName].GetValueOrNull<double>();
-                var test2 = row["AnnualQuantityUnitID"].GetValueOrNull<int>();
+                var systemUsage = row[systemName].GetValueOrNull<double>();
+                var annualQuantityUnitID = row["AnnualQuantityUnitID"].GetValueOrNull<int>();
 
-                if (test != null && test2 != null)
+                if (systemUsage != null && annualQuantityUnitID != null)
                 {
-                    totalUsage += test.Value;
+                    totalUsage += systemUsage.Value;
                 }
             }
 
 
             double savingPercent = Data.ReportLookups.GetSavingsByScorecard(IndustryID, systemID, score);
 
-            double savingPercentage = 0;
+            double usageSavings = 0;
             if (totalUsage != 0)
             {
-                savingPercentage = Calculator.ComputeSystemSavingsUsage(savingPercent, totalUsage);
+                usageSavings = Calculator.ComputeSystemSavingsUsage(savingPercent, totalUsage);
             }
 
-            int OppScore = 0;
+            int opportunityScore = 0;
 
             if (oppScore != null)
             {
-                OppScore = oppScore.Value;
+                opportunityScore = oppScore.Value;
             }
             else
             {
-                OppScore = Scorecard.GetOpportunityByScore(ScorecardID, score);
+                opportunityScore = Scorecard.GetOpportunityByScore(ScorecardID, score);
             }
 
             DataRow resultRow = resultTable.NewRow();
             resultRow["SystemName"] = systemName;
             resultRow["SystemID"] = systemID;
             resultRow["TotalUsage"] = totalUsage;
-            resultRow["UsageSavings"] = savingPercentage;
+            resultRow["UsageSavings"] = usageSavings;
             resultRow["PercentSavings"] = savingPercent;
             resultRow["CostSavings"] = 0;
             
-            switch (OppScore)
+            switch (opportunityScore)
             {
                 case (int)Savings.High:
                     resultRow["OppScore"] = "High";
