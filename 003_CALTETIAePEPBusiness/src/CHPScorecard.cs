@@ -68,10 +68,10 @@ namespace CALTETIA.ePEP.Business
                         }
                         else if (currentQuestion.Type == Question.AnswerType.CheckBoxList)
                         {
-                            string str = Convert.ToString(answerReader["Answer"]);
+                            string savedAnswer = Convert.ToString(answerReader["Answer"]);
                             // Stored multi-select answers are comma-joined. Empty entries are
                             // dropped, so an empty string loads as an empty list, not as null.
-                            currentQuestion.Answer = new List<string>(str.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                            currentQuestion.Answer = new List<string>(savedAnswer.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                         }
                         else
                         {
@@ -115,7 +115,7 @@ namespace CALTETIA.ePEP.Business
                     if (HasAnswerForQuestion(q.ID))
                     {
                         List<string> answers = q.Answer as List<string>;
-                        string[] valuesList = answers.ToArray() as string[];
+                        string[] valuesList = answers.ToArray();
                         // Joined with commas to match the split in LoadFromServer, so option
                         // values must not contain commas.
                         nw.Value = string.Join(",", valuesList);
@@ -129,9 +129,7 @@ namespace CALTETIA.ePEP.Business
                 nodes.Add(nw);
             }
 
-            string xmlToReturn = XmlHelper.GenerateXml("CHPScoreCard", nodes.ToArray());
-
-            return xmlToReturn;
+            return XmlHelper.GenerateXml("CHPScoreCard", nodes.ToArray());
         }
 
         /// <summary>
@@ -222,24 +220,24 @@ namespace CALTETIA.ePEP.Business
             // or the weight itself when the value equals the weight.
             if (compScoreQuestions.Exists(q => q.Type == Question.AnswerType.Text && q.Tag.Equals(SpecialCase3, StringComparison.InvariantCultureIgnoreCase)))
             {
-                Question SpecialCase1Question = compScoreQuestions.Find(q => q.Type == Question.AnswerType.Text && q.Tag.Equals(SpecialCase3, StringComparison.InvariantCultureIgnoreCase));
+                Question SpecialCase3Question = compScoreQuestions.Find(q => q.Type == Question.AnswerType.Text && q.Tag.Equals(SpecialCase3, StringComparison.InvariantCultureIgnoreCase));
 
-                if (HasAnswerForQuestion(SpecialCase1Question.ID))
+                if (HasAnswerForQuestion(SpecialCase3Question.ID))
                 {
-                    double specialCase1Value = double.Parse(SpecialCase1Question.Answer.ToString());
+                    double specialCase3Value = double.Parse(SpecialCase3Question.Answer.ToString());
 
                     // When the value equals the weight the formula would divide by zero, so the
                     // weight itself is added instead.
-                    if (specialCase1Value != SpecialCase1Question.TotalWeight)
+                    if (specialCase3Value != SpecialCase3Question.TotalWeight)
                     {
                         // Adds weight / (weight - value). With weight 10 and value 8 this adds 5;
                         // with value 12 it adds -5, so an answer above the weight lowers the
                         // score.
-                        calculatedScore += SpecialCase1Question.TotalWeight / (SpecialCase1Question.TotalWeight - specialCase1Value);
+                        calculatedScore += SpecialCase3Question.TotalWeight / (SpecialCase3Question.TotalWeight - specialCase3Value);
                     }
                     else
                     {
-                        calculatedScore += SpecialCase1Question.TotalWeight;
+                        calculatedScore += SpecialCase3Question.TotalWeight;
                     }
                 }
             }
@@ -355,12 +353,12 @@ namespace CALTETIA.ePEP.Business
                     // Selected IDs with no matching option add nothing.
                     var scores = from pa in question.PossibleAnswers where answers.Exists(a => a.Equals(Convert.ToString(pa.Value), StringComparison.InvariantCultureIgnoreCase)) select pa.Weight;
 
-                    double maxScore = scores.Sum();
+                    double questionScore = scores.Sum();
 
                     // The sum is capped at the question's TotalWeight: options weighted 5 and 8
                     // with a total of 10 add 10, not 13.
-                    if (maxScore < question.TotalWeight)
-                        calculatedScore += maxScore;
+                    if (questionScore < question.TotalWeight)
+                        calculatedScore += questionScore;
                     else
                         calculatedScore += question.TotalWeight;
                 }
@@ -496,10 +494,9 @@ namespace CALTETIA.ePEP.Business
             // the questions should appear on the form
             Questions.Sort(delegate(Question q1, Question q2)
             {
-                double compare = q1.DisplayOrder;
                 // Questions with equal DisplayOrder are ordered by their text. A question with no
                 // Question_Number keeps the default DisplayOrder.
-                if ((compare.CompareTo(q2.DisplayOrder) == 0) && (q1.QuestionText != null))
+                if ((q1.DisplayOrder.CompareTo(q2.DisplayOrder) == 0) && (q1.QuestionText != null))
                     return q1.QuestionText.CompareTo(q2.QuestionText);
                 else
                     return q1.DisplayOrder.CompareTo(q2.DisplayOrder);

@@ -19,12 +19,12 @@ namespace CALTETIA.ePEP.Business
             {
                 if (reader.Read())
                 {
-                    int i = reader.GetOrdinal("Base_Unit_Conversion");
-                    int j = reader.GetOrdinal("Base_Unit_Shift");
-                    if (!reader.IsDBNull(i))
-                        BaseUnitConversion = reader.GetDouble(i);
-                    if (!reader.IsDBNull(j))
-                        BaseUnitShift = reader.GetDouble(j);
+                    int conversionOrdinal = reader.GetOrdinal("Base_Unit_Conversion");
+                    int shiftOrdinal = reader.GetOrdinal("Base_Unit_Shift");
+                    if (!reader.IsDBNull(conversionOrdinal))
+                        BaseUnitConversion = reader.GetDouble(conversionOrdinal);
+                    if (!reader.IsDBNull(shiftOrdinal))
+                        BaseUnitShift = reader.GetDouble(shiftOrdinal);
                 }
                 if (!reader.IsClosed)
                     reader.Close();
@@ -112,8 +112,6 @@ namespace CALTETIA.ePEP.Business
             int tempUnit)
         {
 
-            double SteamUsage = 0;
-
             double steamBaseUnit = 0;
             double pressureBaseUnit = 0;
             double tempBaseUnit = 0;
@@ -150,9 +148,7 @@ namespace CALTETIA.ePEP.Business
             double pressConv = pressure * pressureBaseUnit;
             double tempConv = temperature * tempBaseUnit + tempBaseUnitShift;
             double steamHeat = GetSteamHeatingValue(pressConv, tempConv);
-            SteamUsage = steamHeat * steamUsePerPeriod * steamBaseUnit; 
-
-            return SteamUsage;
+            return steamHeat * steamUsePerPeriod * steamBaseUnit;
         }
 
         public static double GetSteamHeatingValue(double pressure, double temperature)
@@ -161,10 +157,7 @@ namespace CALTETIA.ePEP.Business
             // lookup hits grid points. For example, 147 and 389 become 150 and 380.
             double steamPressure = Math.Round(pressure / 10) * 10;
             double steamTemperature = Math.Round(temperature/20)*20;
-            double steamIndex = 0;
-
-            steamIndex = ReportLookups.Steam_Heating_Value(steamPressure, steamTemperature);
-            return steamIndex;
+            return ReportLookups.Steam_Heating_Value(steamPressure, steamTemperature);
         }
 
         public static double ComputeSystemSavingsUsage(double svgsPercent, double totalUsage)

@@ -69,7 +69,6 @@ namespace CALTETIA.ePEP.Business
 
         public override string ConvertToXml()
         {
-            string xml;
             List<NodeWrapper> ndWrapper = new List<NodeWrapper>();
             NodeWrapper answerNode;
             List<string> list;
@@ -103,8 +102,7 @@ namespace CALTETIA.ePEP.Business
                 ndWrapper.Add(answerNode);
             }
 
-            xml = XmlHelper.GenerateXml("CompressedAirScoreCard", ndWrapper.ToArray());
-            return xml;
+            return XmlHelper.GenerateXml("CompressedAirScoreCard", ndWrapper.ToArray());
         }
 
         #endregion
@@ -284,11 +282,11 @@ namespace CALTETIA.ePEP.Business
                         {
                             // Each question's options come from its own Answer_Domain, and the
                             // inner reader is disposed after each question.
-                            using (IDataReader ir = CALTETIA.ePEP.Data.Scorecard.GetPossibleAnswers(Convert.ToString(reader["Answer_Domain"])))
+                            using (IDataReader answerReader = CALTETIA.ePEP.Data.Scorecard.GetPossibleAnswers(Convert.ToString(reader["Answer_Domain"])))
                             {
-                                while (ir.Read())
+                                while (answerReader.Read())
                                 {
-                                    q.PossibleAnswers.Add(new Answer(Convert.ToString(ir["AnswerText"]), ir["AnswerID"]));
+                                    q.PossibleAnswers.Add(new Answer(Convert.ToString(answerReader["AnswerText"]), answerReader["AnswerID"]));
                                 }
                             }
                         }

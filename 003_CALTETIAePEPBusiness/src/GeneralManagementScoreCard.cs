@@ -43,10 +43,10 @@ namespace CALTETIA.ePEP.Business
                         }
                         else if (result.Type == Question.AnswerType.CheckBoxList)
                         {
-                            string s = Convert.ToString(answerReader["Answer"]);
+                            string savedAnswer = Convert.ToString(answerReader["Answer"]);
                             // Check-box answers are stored as one comma-joined string; empty
                             // entries are dropped, so "3,,5" restores as two selections.
-                            result.Answer = new List<string>(s.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                            result.Answer = new List<string>(savedAnswer.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
                         }
                         else
                         {
@@ -59,7 +59,6 @@ namespace CALTETIA.ePEP.Business
 
         public override string ConvertToXml()
         {
-            string xmlString;
             List<NodeWrapper> Nodes = new List<NodeWrapper>();
 
             //This converts all the questions 
@@ -78,11 +77,11 @@ namespace CALTETIA.ePEP.Business
                     if (HasAnswerForQuestion(q.ID))
                     {
                         List<string> answerValue = q.Answer as List<string>;
-                        string[] a = answerValue.ToArray();
+                        string[] answersArray = answerValue.ToArray();
 
                         // Joined with commas so LoadFromServer can split the value back into the
                         // same list, for example ["3","5"] becomes "3,5".
-                        n.Value = string.Join(",", a);
+                        n.Value = string.Join(",", answersArray);
                     }
                 }
                 else
@@ -93,9 +92,7 @@ namespace CALTETIA.ePEP.Business
                 Nodes.Add(n);
             }
 
-            xmlString = XmlHelper.GenerateXml("GeneralManagementScoreCard", Nodes.ToArray());
-
-            return xmlString;
+            return XmlHelper.GenerateXml("GeneralManagementScoreCard", Nodes.ToArray());
         }
 
         /// <summary>
@@ -302,10 +299,9 @@ namespace CALTETIA.ePEP.Business
             //Sort the list by DisplayOrder
             Questions.Sort(delegate(Question q1, Question q2)
             {
-                double displayOrder = q1.DisplayOrder;
                 // Equal display orders fall back to question text; a null text on the first
                 // question skips that tie-break.
-                if (displayOrder.CompareTo(q2.DisplayOrder) == 0 && q1.QuestionText != null)
+                if (q1.DisplayOrder.CompareTo(q2.DisplayOrder) == 0 && q1.QuestionText != null)
                 {
                     return q1.QuestionText.CompareTo(q2.QuestionText);
                 }

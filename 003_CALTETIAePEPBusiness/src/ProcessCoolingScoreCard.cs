@@ -43,10 +43,10 @@ namespace CALTETIA.ePEP.Business {
 						if (System.Convert.IsDBNull(answerReader["Answer"])) {
 							question.Answer = null;
 						} else if (question.Type == Question.AnswerType.CheckBoxList) {
-							string temp = System.Convert.ToString(answerReader["Answer"]);
+							string savedAnswer = System.Convert.ToString(answerReader["Answer"]);
 							// Multi-select answers are saved as one comma-joined string; empty
 							// entries are dropped, so ",a,,b" restores as two items.
-							question.Answer = new List<string>(temp.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+							question.Answer = new List<string>(savedAnswer.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
 						} else {
 							question.Answer = answerReader["Answer"];
 						}
@@ -58,7 +58,6 @@ namespace CALTETIA.ePEP.Business {
 		/// <summary>Convert to xml.</summary>
 		/// <returns>Xml string.</returns>
 		public override string ConvertToXml() {
-			string xml;
 			List<NodeWrapper> wrappers = new List<NodeWrapper>();
 			foreach (Question q in Questions) {
 				NodeWrapper wrapper = new NodeWrapper();
@@ -79,8 +78,7 @@ namespace CALTETIA.ePEP.Business {
 				wrappers.Add(wrapper);
 			}
 
-			xml = XmlHelper.GenerateXml("ProcessCoolingScoreCard", wrappers.ToArray());
-			return xml;
+			return XmlHelper.GenerateXml("ProcessCoolingScoreCard", wrappers.ToArray());
 		}
 
 		/// <summary>Get next steps.</summary>
@@ -102,7 +100,7 @@ namespace CALTETIA.ePEP.Business {
 			// Guards the division in the final percentage; with no scorable weight the score is 0
 			// rather than NaN or infinity.
 			if (this.MaxScore == 0) {
-				return (double)0;
+				return 0;
 			}
 
 			double result = 0;
@@ -252,9 +250,7 @@ namespace CALTETIA.ePEP.Business {
 			// question falls back to the display order comparison, which is equal, so the pair is
 			// treated as equal.
 			Questions.Sort((q1, q2) => {
-				var q1Sorter = q1.DisplayOrder;
-				var value = q1Sorter.CompareTo(q2.DisplayOrder);
-				if (value == 0) {
+				if (q1.DisplayOrder.CompareTo(q2.DisplayOrder) == 0) {
 					if (q1.QuestionText != null) {
 						return q1.QuestionText.CompareTo(q2.QuestionText);
 					}

@@ -67,11 +67,11 @@ namespace CALTETIA.ePEP.Business
             // A null ID is searched for with "IS NULL", because "= NULL" never matches in a
             // DataTable filter. This means all unsaved rows share one slot, and a second unsaved
             // stream overwrites the first.
-            DataRow[] currentRow = this.ProdTable.Select(string.Format("CaseProductionStreamID {0} {1}", caseProductionStreamID != null ? "=" : "IS", caseProductionStreamID != null ? caseProductionStreamID.ToString() : "NULL"));
+            DataRow[] matchingRows = this.ProdTable.Select(string.Format("CaseProductionStreamID {0} {1}", caseProductionStreamID != null ? "=" : "IS", caseProductionStreamID != null ? caseProductionStreamID.ToString() : "NULL"));
             // When several rows match, only the first one is updated.
-            if (currentRow.Count() > 0)
+            if (matchingRows.Count() > 0)
             {
-                DataRow theRow = currentRow[0];
+                DataRow theRow = matchingRows[0];
                 theRow["CaseID"] = caseID;
                 theRow["ToolID"] = toolID;
                 theRow["CaseProductionStreamID"] = caseProductionStreamID;

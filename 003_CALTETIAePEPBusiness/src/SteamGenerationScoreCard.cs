@@ -71,8 +71,6 @@ namespace CALTETIA.ePEP.Business
 
         public override string ConvertToXml()
         {
-            string xmlData;
-
             List<NodeWrapper> nodes = new List<NodeWrapper>();
 
             foreach(Question q in Questions)
@@ -102,8 +100,7 @@ namespace CALTETIA.ePEP.Business
             }
 
 
-            xmlData = XmlHelper.GenerateXml("SteamGenerationScoreCard", nodes.ToArray());
-            return xmlData;
+            return XmlHelper.GenerateXml("SteamGenerationScoreCard", nodes.ToArray());
         }
 
         public override DataTable GetNextSteps()
@@ -296,8 +293,7 @@ namespace CALTETIA.ePEP.Business
             // without Question_Number keeps its default DisplayOrder and sorts with it.
             Questions.Sort((q1, q2) =>
                 {
-                    double dispOrd = q1.DisplayOrder;
-                    if (dispOrd.CompareTo(q2.DisplayOrder) == 0 && q1.QuestionText != null)
+                    if (q1.DisplayOrder.CompareTo(q2.DisplayOrder) == 0 && q1.QuestionText != null)
                     {
                         return q1.QuestionText.CompareTo(q2.QuestionText);
                     }

@@ -139,7 +139,7 @@ namespace CALTETIA.ePEP.Business
             {
                 // This is the share of questions answered, headers included. For example, 3
                 // answered out of 12 gives 25.
-                return (double)((double)(Questions.Count(q => this.HasAnswerForQuestion(q.ID))) / (double)Questions.Count) * 100;
+                return ((double)(Questions.Count(q => this.HasAnswerForQuestion(q.ID))) / (double)Questions.Count) * 100;
             }
 
             return 0;
@@ -234,7 +234,6 @@ namespace CALTETIA.ePEP.Business
 
         public override string ConvertToXml()
         {
-            string output;
             List<NodeWrapper> nodes = new List<NodeWrapper>();
 
             foreach (Question q in this.Questions)
@@ -264,9 +263,7 @@ namespace CALTETIA.ePEP.Business
                 nodes.Add(node);
             }
 
-            output = XmlHelper.GenerateXml("ProcessHeatingScoreCard", nodes.ToArray());
-
-            return output;
+            return XmlHelper.GenerateXml("ProcessHeatingScoreCard", nodes.ToArray());
         }
 
         public override DataTable GetNextSteps()
@@ -443,8 +440,8 @@ namespace CALTETIA.ePEP.Business
                             // Yes/no options carry the values 1 and 0 with a weight of 0. Their
                             // real weights are filled in from the answer scores below, by matching
                             // the Answer_ID to these values.
-                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionYes").ToString(), (int)1, 0));
-                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionNo").ToString(), (int)0, 0));
+                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionYes").ToString(), 1, 0));
+                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionNo").ToString(), 0, 0));
                         }
                         else if (q.Type == Question.AnswerType.Header)
                         {
@@ -502,8 +499,7 @@ namespace CALTETIA.ePEP.Business
             this.Questions.Sort(
                 delegate(Question q1, Question q2)
                 {
-                    double orderTest = (double)q1.DisplayOrder;
-                    if (orderTest.CompareTo((double)q2.DisplayOrder) == 0)
+                    if (q1.DisplayOrder.CompareTo(q2.DisplayOrder) == 0)
                     {
                         if (q1.QuestionText != null) return q1.QuestionText.CompareTo(q2.QuestionText);
                     }
@@ -560,7 +556,6 @@ namespace CALTETIA.ePEP.Business
 
         public override string ConvertToXml()
         {
-            string output;
             List<NodeWrapper> nodes = new List<NodeWrapper>();
 
             foreach (Question q in this.Questions)
@@ -588,9 +583,7 @@ namespace CALTETIA.ePEP.Business
                 nodes.Add(node);
             }
 
-            output = XmlHelper.GenerateXml("PumpsScoreCard", nodes.ToArray());
-
-            return output;
+            return XmlHelper.GenerateXml("PumpsScoreCard", nodes.ToArray());
         }
 
         public override DataTable GetNextSteps()
@@ -715,8 +708,8 @@ namespace CALTETIA.ePEP.Business
                     {
                         if (q.Type == Question.AnswerType.YesNo)
                         {
-                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionYes").ToString(), (int)1, 0));
-                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionNo").ToString(), (int)0, 0));
+                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionYes").ToString(), 1, 0));
+                            q.PossibleAnswers.Add(new Answer(ALMELIX.Utilities.Business.Util.Resource("EPEP_Scorecards", "OptionNo").ToString(), 0, 0));
                         }
                         else if (q.Type == Question.AnswerType.Header)
                         {
@@ -769,8 +762,7 @@ namespace CALTETIA.ePEP.Business
             this.Questions.Sort(
                 delegate(Question q1, Question q2)
                 {
-                    double orderTest = (double)q1.DisplayOrder;
-                    if (orderTest.CompareTo((double)q2.DisplayOrder) == 0)
+                    if (q1.DisplayOrder.CompareTo(q2.DisplayOrder) == 0)
                     {
                         if (q1.QuestionText != null) return q1.QuestionText.CompareTo(q2.QuestionText);
                     }
