@@ -116,8 +116,7 @@ namespace CALTETIA.ePEP
         protected void lbExistingCases_DataBound(object sender, EventArgs e)
         {
             // italicize read-only cases
-            ASPxListBox lb = lbExistingCases;
-            foreach (ListEditItem item in lb.Items)
+            foreach (ListEditItem item in lbExistingCases.Items)
             {
                 string name = item.GetValue("CaseName").ToString();
                 // ReadOnly is compared as the string "1"; any other value, including null

@@ -250,17 +250,17 @@ namespace CALTETIA.ePEP
 
                 var distroRowset = _currentCase.EnergyDistribution.Select("CaseEnergyStreamID = " + caseEnergyStreamID);
 
-                txtCHPUsage.Value = (SystemSelected("CombinedHeatAndPower") ? distroRowset[0]["CombinedHeatAndPower"] : (object)0);
-                txtCAUsage.Value = (SystemSelected("CompressedAir") ? distroRowset[0]["CompressedAir"] : (object)0);
-                txtECPUsage.Value = (SystemSelected("ElectrochemicalProcesses") ? distroRowset[0]["ElectrochemicalProcesses"] : (object)0);
-                txtFansUsage.Value = (SystemSelected("FansAndBlowers") ? distroRowset[0]["FansAndBlowers"] : (object)0);
-                txtIFUsage.Value = (SystemSelected("IndustrialFacilities") ? distroRowset[0]["IndustrialFacilities"] : (object)0);
-                txtMPUsage.Value = (SystemSelected("MaterialsProcessing") ? distroRowset[0]["MaterialsProcessing"] : (object)0);
-                txtMHUsage.Value = (SystemSelected("MaterialsHandling") ? distroRowset[0]["MaterialsHandling"] : (object)0);
-                txtPCUsage.Value = (SystemSelected("ProcessCooling") ? distroRowset[0]["ProcessCooling"] : (object)0);
-                txtPHUsage.Value = (SystemSelected("ProcessHeating") ? distroRowset[0]["ProcessHeating"] : (object)0);
-                txtPumpsUsage.Value = (SystemSelected("Pumps") ? distroRowset[0]["Pumps"] : (object)0);
-                txtSGEUsage.Value = (SystemSelected("SteamGenerationEquipment") ? distroRowset[0]["SteamGeneration"] : (object)0);
+                txtCHPUsage.Value = (SystemSelected("CombinedHeatAndPower") ? distroRowset[0]["CombinedHeatAndPower"] : 0);
+                txtCAUsage.Value = (SystemSelected("CompressedAir") ? distroRowset[0]["CompressedAir"] : 0);
+                txtECPUsage.Value = (SystemSelected("ElectrochemicalProcesses") ? distroRowset[0]["ElectrochemicalProcesses"] : 0);
+                txtFansUsage.Value = (SystemSelected("FansAndBlowers") ? distroRowset[0]["FansAndBlowers"] : 0);
+                txtIFUsage.Value = (SystemSelected("IndustrialFacilities") ? distroRowset[0]["IndustrialFacilities"] : 0);
+                txtMPUsage.Value = (SystemSelected("MaterialsProcessing") ? distroRowset[0]["MaterialsProcessing"] : 0);
+                txtMHUsage.Value = (SystemSelected("MaterialsHandling") ? distroRowset[0]["MaterialsHandling"] : 0);
+                txtPCUsage.Value = (SystemSelected("ProcessCooling") ? distroRowset[0]["ProcessCooling"] : 0);
+                txtPHUsage.Value = (SystemSelected("ProcessHeating") ? distroRowset[0]["ProcessHeating"] : 0);
+                txtPumpsUsage.Value = (SystemSelected("Pumps") ? distroRowset[0]["Pumps"] : 0);
+                txtSGEUsage.Value = (SystemSelected("SteamGenerationEquipment") ? distroRowset[0]["SteamGeneration"] : 0);
 
                 txtCHPPercent.Value = (SystemSelected("CombinedHeatAndPower") ? CalculatePercent(distroRowset[0]["CombinedHeatAndPower"], distroRowset[0]["TotalAnnualQuantity"]) : 0);
                 txtCAPercent.Value = (SystemSelected("CompressedAir") ? CalculatePercent(distroRowset[0]["CompressedAir"], distroRowset[0]["TotalAnnualQuantity"]) : 0);
@@ -310,12 +310,11 @@ namespace CALTETIA.ePEP
                         }
                         else
                         {
-                            double enteredPercent = 0;
-                            if (double.TryParse(target.Text, out enteredPercent))
+                            double enteredUsage = 0;
+                            if (double.TryParse(target.Text, out enteredUsage))
                             {
-                                // The entered value here is an amount, despite the variable name.
-                                // For example, 250 out of 1000 gives 25.
-                                var calculated = (enteredPercent / totalAnnualUsage.Value) * 100;
+                                // The entered value here is an amount. For example, 250 out of 1000 gives 25.
+                                var calculated = (enteredUsage / totalAnnualUsage.Value) * 100;
                                 txtPercent.Text = calculated.ToString();
                             }
                             else

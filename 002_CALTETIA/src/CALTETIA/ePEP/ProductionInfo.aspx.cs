@@ -13,7 +13,7 @@ namespace CALTETIA.ePEP
     public partial class ProductionInfo : BasePage
     {
         private CaseFile _currentCase;
-        private ProdInfo p;
+        private ProdInfo _prodInfo;
 
         /// <summary>
         /// Binds in Init on every request, including postbacks, so the grid has its data source
@@ -27,10 +27,10 @@ namespace CALTETIA.ePEP
             _currentCase = new CaseFile((int)CurrentCaseID, Username);
             _currentCase.LoadFromXml(CurrentCaseXML);
 
-            p = new ProdInfo();
-            p.ProdTable.Merge(_currentCase.ProductionTable);
+            _prodInfo = new ProdInfo();
+            _prodInfo.ProdTable.Merge(_currentCase.ProductionTable);
 
-            gridProductInfo.DataSource = p.ProdTable;
+            gridProductInfo.DataSource = _prodInfo.ProdTable;
             gridProductInfo.DataBind();
         }
 
@@ -72,7 +72,7 @@ namespace CALTETIA.ePEP
         {
             gridProductInfo.UpdateEdit();
 
-            _currentCase.ProductionTable = p.ProdTable;
+            _currentCase.ProductionTable = _prodInfo.ProdTable;
 
             // The server is saved before CurrentCaseXML is refreshed, so a failed save leaves the
             // session copy unchanged.
@@ -93,19 +93,19 @@ namespace CALTETIA.ePEP
             // generate an id 
             int? id = (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly) ? null : (int?)_currentCase.GenerateProductionStreamID();
             // collect the values from the fields
-            var val = Convert.ToString(e.NewValues["ProductionStreamName"]);
-            var val1 = Convert.ToString(e.NewValues["ProductName"]);
+            var productionStreamName = Convert.ToString(e.NewValues["ProductionStreamName"]);
+            var productName = Convert.ToString(e.NewValues["ProductName"]);
             // Throws if AverageQuantity is empty, because ToString is called on the raw value
             // before converting.
-            var val2 = Convert.ToDouble(e.NewValues["AverageQuantity"].ToString());
-            var val3 = Convert.ToString(e.NewValues["Units"]);
-            var val4 = (int)e.NewValues["PeriodID"];
+            var averageQuantity = Convert.ToDouble(e.NewValues["AverageQuantity"].ToString());
+            var units = Convert.ToString(e.NewValues["Units"]);
+            var periodID = (int)e.NewValues["PeriodID"];
             // PercentConsumption is optional and stays null when it is left blank.
-            var val5 = Util.GetValueOrNull<double>(e.NewValues["PercentConsumption"]);
+            var percentConsumption = Util.GetValueOrNull<double>(e.NewValues["PercentConsumption"]);
 
-            p.UpdateRow(CurrentCaseID.Value, Settings.Default.ToolID, id, val, val1, val2, val3, val4, val5);
+            _prodInfo.UpdateRow(CurrentCaseID.Value, Settings.Default.ToolID, id, productionStreamName, productName, averageQuantity, units, periodID, percentConsumption);
 
-            _currentCase.ProductionTable = p.ProdTable;
+            _currentCase.ProductionTable = _prodInfo.ProdTable;
 
             if (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly)
             {
@@ -114,7 +114,7 @@ namespace CALTETIA.ePEP
             }
 
             CurrentCaseXML = _currentCase.ConvertToXml();
-            // Cancelling stops the grid from running its own insert, because p.UpdateRow has
+            // Cancelling stops the grid from running its own insert, because _prodInfo.UpdateRow has
             // already added the row. CancelEdit then closes the edit form.
             e.Cancel = true;
             gridProductInfo.CancelEdit();
@@ -131,16 +131,16 @@ namespace CALTETIA.ePEP
             var key = Util.GetValueOrNull<int>(e.Keys["CaseProductionStreamID"]);
            
             // collect the values from the fields
-            var val = Convert.ToString(e.NewValues["ProductionStreamName"]);
-            var val1 = Convert.ToString(e.NewValues["ProductName"]);
-            var val2 = Convert.ToDouble(e.NewValues["AverageQuantity"].ToString());
-            var val3 = Convert.ToString(e.NewValues["Units"]);
-            var val4 = (int)e.NewValues["PeriodID"];
-            var val5 = Util.GetValueOrNull<double>(e.NewValues["PercentConsumption"]);
+            var productionStreamName = Convert.ToString(e.NewValues["ProductionStreamName"]);
+            var productName = Convert.ToString(e.NewValues["ProductName"]);
+            var averageQuantity = Convert.ToDouble(e.NewValues["AverageQuantity"].ToString());
+            var units = Convert.ToString(e.NewValues["Units"]);
+            var periodID = (int)e.NewValues["PeriodID"];
+            var percentConsumption = Util.GetValueOrNull<double>(e.NewValues["PercentConsumption"]);
 
-            p.UpdateRow(CurrentCaseID.Value, Settings.Default.ToolID, key, val, val1, val2, val3, val4, val5);
+            _prodInfo.UpdateRow(CurrentCaseID.Value, Settings.Default.ToolID, key, productionStreamName, productName, averageQuantity, units, periodID, percentConsumption);
 
-            _currentCase.ProductionTable = p.ProdTable;
+            _currentCase.ProductionTable = _prodInfo.ProdTable;
 
             if (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly)
             {
@@ -160,12 +160,12 @@ namespace CALTETIA.ePEP
             var prodStreamKey = Util.GetValueOrNull<int>(e.Keys["CaseProductionStreamID"]);
               if (prodStreamKey != null)
               {
-                  p.DeleteRow((int)prodStreamKey);
+                  _prodInfo.DeleteRow((int)prodStreamKey);
                  
                   if (ApplicationOnline && LoggedIn && !CurrentCaseReadOnly)
                       Data.CaseInformation.DeleteCaseProductionStream(Settings.Default.ToolID, CurrentCaseID.Value, (int)prodStreamKey);
 
-                  _currentCase.ProductionTable = p.ProdTable;
+                  _currentCase.ProductionTable = _prodInfo.ProdTable;
                   CurrentCaseXML = _currentCase.ConvertToXml();
               }
               e.Cancel = true;

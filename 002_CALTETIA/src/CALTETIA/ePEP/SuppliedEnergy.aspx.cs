@@ -120,9 +120,9 @@ namespace CALTETIA.ePEP
 			var pk = e.Keys["CaseEnergyStreamID"].GetValueOrNull<int>();
 			if (pk != null)
 			{
-				DataRow[] p = _currentCase.SuppliedEnergy.Select(string.Format("CaseEnergyStreamID = {0}", pk.Value));
+				DataRow[] matchingRows = _currentCase.SuppliedEnergy.Select(string.Format("CaseEnergyStreamID = {0}", pk.Value));
 
-				if (p.Count() > 0)
+				if (matchingRows.Count() > 0)
 				{
 					// The server delete runs only when the case is editable online. The local row
 					// is removed in every case.
@@ -132,7 +132,7 @@ namespace CALTETIA.ePEP
 															   CurrentCaseID.Value,
 															   pk.Value);
 					}
-                    _currentCase.SuppliedEnergy.Rows.Remove(p[0]);
+                    _currentCase.SuppliedEnergy.Rows.Remove(matchingRows[0]);
                     // Called after the supplied-energy row is removed, so the distribution data
                     // follows the deletion.
                     _currentCase.SyncDistributionRow(pk);
@@ -153,22 +153,22 @@ namespace CALTETIA.ePEP
 		{
 			DataRow row = _currentCase.SuppliedEnergy.NewRow();
 
-			var sTemp = gridEnergyStream.FindEditFormTemplateControl("txtSteamTemperature") as ASPxTextBox;
+			var txtSteamTemperature = gridEnergyStream.FindEditFormTemplateControl("txtSteamTemperature") as ASPxTextBox;
 			var txtHHV = gridEnergyStream.FindEditFormTemplateControl("txtHHV") as ASPxTextBox;
-			var sPress = gridEnergyStream.FindEditFormTemplateControl("txtSteamPressure") as ASPxTextBox;
-			var ddlUse = gridEnergyStream.FindEditFormTemplateControl("ddlUsageUnit") as ASPxComboBox;
+			var txtSteamPressure = gridEnergyStream.FindEditFormTemplateControl("txtSteamPressure") as ASPxTextBox;
+			var ddlUsageUnit = gridEnergyStream.FindEditFormTemplateControl("ddlUsageUnit") as ASPxComboBox;
 			var ddlFuelSelect = gridEnergyStream.FindEditFormTemplateControl("ddlFuelType") as ASPxComboBox;
 			var ddlHHV = gridEnergyStream.FindEditFormTemplateControl("ddlHHV") as ASPxComboBox;
-			var ddlCo = gridEnergyStream.FindEditFormTemplateControl("ddlCostUnit") as ASPxComboBox;
+			var ddlCostUnit = gridEnergyStream.FindEditFormTemplateControl("ddlCostUnit") as ASPxComboBox;
 
 			row["CaseID"] = CurrentCaseID.Value;
 			row["ToolID"] = Data.Properties.Settings.Default.ToolID;
 			row["EnergyStreamTypeID"] = e.NewValues["EnergyStreamTypeID"];
 			row["EnergyStreamName"] = e.NewValues["EnergyStreamName"];
 			row["UsePerPeriod"] = e.NewValues["UsePerPeriod"];
-			row["UsePerPeriodUnitID"] = ddlUse.Value;
+			row["UsePerPeriodUnitID"] = ddlUsageUnit.Value;
 			row["CostPerPeriod"] = e.NewValues["CostPerPeriod"];
-			row["CostPerPeriodUnitID"] = ddlCo.Value;
+			row["CostPerPeriodUnitID"] = ddlCostUnit.Value;
 			row["Period"] = e.NewValues["Period"];
 			row["SourceEnergyFactor"] = e.NewValues["SourceEnergyFactor"];
 
@@ -185,8 +185,7 @@ namespace CALTETIA.ePEP
 
 			// Only 5 (Electricity), 6 (Fuel) and 7 (Steam) set the type-specific columns. Any
 			// other value leaves them as NewRow defaults.
-			int iTemp = Convert.ToInt32(e.NewValues["EnergyStreamTypeID"]);
-			switch (iTemp)
+			switch (Convert.ToInt32(e.NewValues["EnergyStreamTypeID"]))
 			{
 				case 5: //Electricity
 					row["FuelType"] = DBNull.Value;
@@ -213,9 +212,9 @@ namespace CALTETIA.ePEP
 
 					// Steam temperature and pressure are optional. A value that does not read as a
 					// double is stored as DBNull rather than rejected.
-					if (sTemp.Value.GetValueOrNull<double>() != null)
+					if (txtSteamTemperature.Value.GetValueOrNull<double>() != null)
 					{
-						row["SteamTemperature"] = Convert.ToDouble(sTemp.Value);
+						row["SteamTemperature"] = Convert.ToDouble(txtSteamTemperature.Value);
 					}
 					else
 					{
@@ -223,9 +222,9 @@ namespace CALTETIA.ePEP
 					}
 					row["SteamTemperatureUnitID"] = e.NewValues["SteamTemperatureUnitID"];
 
-					if (sPress.Value.GetValueOrNull<double>() != null)
+					if (txtSteamPressure.Value.GetValueOrNull<double>() != null)
 					{
-						row["SteamPressure"] = Convert.ToDouble(sPress.Text);
+						row["SteamPressure"] = Convert.ToDouble(txtSteamPressure.Text);
 					}
 					else
 					{
@@ -262,19 +261,19 @@ namespace CALTETIA.ePEP
 
 			// When the key is null the filter becomes "CaseEnergyStreamID IS NULL", which matches
 			// rows that have not yet had an ID assigned.
-			var p =
+			var matchingRows =
 				_currentCase.SuppliedEnergy.Select(string.Format("CaseEnergyStreamID {0} {1}", pk.HasValue ? "=" : "IS",
 				                                                 pk.HasValue ? pk.ToString() : "NULL"));
-			if (p.Count() > 0)
+			if (matchingRows.Count() > 0)
 			{
-				var row = p[0];
-				var sTemp = gridEnergyStream.FindEditFormTemplateControl("txtSteamTemperature") as ASPxTextBox;
+				var row = matchingRows[0];
+				var txtSteamTemperature = gridEnergyStream.FindEditFormTemplateControl("txtSteamTemperature") as ASPxTextBox;
 				var txtHHV = gridEnergyStream.FindEditFormTemplateControl("txtHHV") as ASPxTextBox;
-				var sPress = gridEnergyStream.FindEditFormTemplateControl("txtSteamPressure") as ASPxTextBox;
-				var ddlUse = gridEnergyStream.FindEditFormTemplateControl("ddlUsageUnit") as ASPxComboBox;
+				var txtSteamPressure = gridEnergyStream.FindEditFormTemplateControl("txtSteamPressure") as ASPxTextBox;
+				var ddlUsageUnit = gridEnergyStream.FindEditFormTemplateControl("ddlUsageUnit") as ASPxComboBox;
 				var ddlFuelSelect = gridEnergyStream.FindEditFormTemplateControl("ddlFuelType") as ASPxComboBox;
 				var ddlHHV = gridEnergyStream.FindEditFormTemplateControl("ddlHHV") as ASPxComboBox;
-				var ddlCo = gridEnergyStream.FindEditFormTemplateControl("ddlCostUnit") as ASPxComboBox;
+				var ddlCostUnit = gridEnergyStream.FindEditFormTemplateControl("ddlCostUnit") as ASPxComboBox;
 
 				row["CaseID"] = CurrentCaseID.Value;
 				row["ToolID"] = Data.Properties.Settings.Default.ToolID;
@@ -284,14 +283,13 @@ namespace CALTETIA.ePEP
 				row["EnergyStreamTypeID"] = e.NewValues["EnergyStreamTypeID"];
 				row["EnergyStreamName"] = e.NewValues["EnergyStreamName"];
 				row["UsePerPeriod"] = e.NewValues["UsePerPeriod"];
-				row["UsePerPeriodUnitID"] = ddlUse.Value;
+				row["UsePerPeriodUnitID"] = ddlUsageUnit.Value;
 				row["CostPerPeriod"] = e.NewValues["CostPerPeriod"];
-				row["CostPerPeriodUnitID"] = ddlCo.Value;
+				row["CostPerPeriodUnitID"] = ddlCostUnit.Value;
 				row["Period"] = e.NewValues["Period"];
 				row["SourceEnergyFactor"] = e.NewValues["SourceEnergyFactor"];
 
-				int iTemp = Convert.ToInt32(e.NewValues["EnergyStreamTypeID"]);
-				switch (iTemp)
+				switch (Convert.ToInt32(e.NewValues["EnergyStreamTypeID"]))
 				{
 					case 5: //Electricity
 						row["FuelType"] = DBNull.Value;
@@ -316,9 +314,9 @@ namespace CALTETIA.ePEP
 						row["HeatingValue"] = DBNull.Value;
 						row["HeatingValueUnitID"] = DBNull.Value;
 
-						if (sTemp.Value.GetValueOrNull<double>() != null)
+						if (txtSteamTemperature.Value.GetValueOrNull<double>() != null)
 						{
-							row["SteamTemperature"] = Convert.ToDouble(sTemp.Value);
+							row["SteamTemperature"] = Convert.ToDouble(txtSteamTemperature.Value);
 						}
 						else
 						{
@@ -326,9 +324,9 @@ namespace CALTETIA.ePEP
 						}
 						row["SteamTemperatureUnitID"] = e.NewValues["SteamTemperatureUnitID"];
 
-						if (sPress.Value.GetValueOrNull<double>() != null)
+						if (txtSteamPressure.Value.GetValueOrNull<double>() != null)
 						{
-							row["SteamPressure"] = Convert.ToDouble(sPress.Text);
+							row["SteamPressure"] = Convert.ToDouble(txtSteamPressure.Text);
 						}
 						else
 						{
@@ -651,12 +649,11 @@ namespace CALTETIA.ePEP
 		/// Maps stream type IDs 5, 6 and 7 to their display names. Anything else, including null,
 		/// gives an empty string.
 		/// </summary>
-		protected string GetEnergyName(object energyStreamID)
+		protected string GetEnergyName(object energyStreamTypeID)
 		{
-			if (energyStreamID != null && !Convert.IsDBNull(energyStreamID))
+			if (energyStreamTypeID != null && !Convert.IsDBNull(energyStreamTypeID))
 			{
-				int sID = Convert.ToInt32(energyStreamID);
-				switch (sID)
+				switch (Convert.ToInt32(energyStreamTypeID))
 				{
 					case 5:
 						return Resources.EPEP_SuppliedEnergyResource.Electricity;

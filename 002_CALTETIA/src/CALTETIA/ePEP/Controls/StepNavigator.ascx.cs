@@ -27,7 +27,7 @@ namespace CALTETIA.ePEP.Controls
 
 		#endregion
 
-		#region Public Means
+		#region Public Members
 
 		/// <summary>
 		/// Define and organize the ePEP steps
@@ -118,7 +118,7 @@ namespace CALTETIA.ePEP.Controls
 
 		#endregion
 
-		#region Private Fields
+		#region Private Methods
 
 		/// <summary>
 		/// get the lower case page name with extension
