@@ -16,12 +16,12 @@ packages=$(dotnet nuget locals global-packages --list | sed 's/^[^:]*: *//')
 build() {
     dotnet build ePEP.sln -nologo -v q
     # The reference database: schema and seed SQL, built into a SQLite file.
-    mkdir -p 004_CALTETIAePEPData/bin
-    rm -f 004_CALTETIAePEPData/bin/ePEP.db
-    (cd 004_CALTETIAePEPData/sql && cat schema.sql seed.sql cases.sql) | sqlite3 -bail 004_CALTETIAePEPData/bin/ePEP.db
+    mkdir -p CALTETIA.ePEP.Data/bin
+    rm -f CALTETIA.ePEP.Data/bin/ePEP.db
+    (cd CALTETIA.ePEP.Data/sql && cat schema.sql seed.sql cases.sql) | sqlite3 -bail CALTETIA.ePEP.Data/bin/ePEP.db
     # The pages' client script from the npm registry (jquery 1.8.3 lists node-only dependencies
     # with build scripts, which the browser build does not need).
-    (cd 002_CALTETIA/src/CALTETIA && npm install --ignore-scripts --no-package-lock --no-audit --no-fund --loglevel=error)
+    (cd CALTETIA/src/CALTETIA && npm install --ignore-scripts --no-package-lock --no-audit --no-fund --loglevel=error)
 }
 
 # Serves the app root through an instance folder .run/<port>/app: links to every file of the app root
@@ -30,7 +30,7 @@ build() {
 # logging into .run/<port>/.
 start() {
     local mode=${1:-online} port=${EPEP_PORT:-8080}
-    local app=$PWD/002_CALTETIA/src/CALTETIA run=$PWD/.run/$port
+    local app=$PWD/CALTETIA/src/CALTETIA run=$PWD/.run/$port
     local site=$run/app
     trap 'kill $(jobs -p) 2>/dev/null; wait' EXIT INT TERM
     rm -rf "$site"
@@ -41,12 +41,12 @@ start() {
     if [ "$mode" = offline ]; then
         printf '<appSettings>\n  <add key="Online" value="false" />\n</appSettings>\n' > "$site/App_Data/Mode.config"
         printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="Data Source=%s" />\n</connectionStrings>\n' \
-            "$PWD/004_CALTETIAePEPData/bin/ePEP.db" > "$site/App_Data/ConnectionStrings.config"
+            "$PWD/CALTETIA.ePEP.Data/bin/ePEP.db" > "$site/App_Data/ConnectionStrings.config"
     else
         # Online: the SQL Server stand-in on the next port, on a copy of the database that a
         # rebuild keeps (it holds the saved cases), and a signed-in SharePoint user.
         local sqlport=$((port + 1)) user=${EPEP_USER:-jsmith} db=${EPEP_ONLINE_DB:-.run/ePEP.online.db}
-        [ -f "$db" ] || cp 004_CALTETIAePEPData/bin/ePEP.db "$db"
+        [ -f "$db" ] || cp CALTETIA.ePEP.Data/bin/ePEP.db "$db"
         mono stubs/SqlServer/bin/SqlServer.exe "$sqlport" "$db" > "$run/sqlserver.log" 2>&1 &
         printf '<appSettings>\n  <add key="Online" value="true" />\n  <add key="SharePointUser" value="%s" />\n</appSettings>\n' \
             "$user" > "$site/App_Data/Mode.config"
@@ -54,7 +54,7 @@ start() {
         printf '<connectionStrings>\n  <add name="ePEPConnectionString" connectionString="%s" />\n  <add name="ConnectionStringNew" connectionString="%s" />\n</connectionStrings>\n' \
             "$server" "$server" > "$site/App_Data/ConnectionStrings.config"
     fi
-    sed -e "s|@PORT@|$port|; s|@FASTCGI@|$((port + 2))|; s|@APP@|$site|; s|@RUN@|$run|g" 002_CALTETIA/nginx.conf > "$run/nginx.conf"
+    sed -e "s|@PORT@|$port|; s|@FASTCGI@|$((port + 2))|; s|@APP@|$site|; s|@RUN@|$run|g" CALTETIA/nginx.conf > "$run/nginx.conf"
     # ASP.NET runs shadow copies of bin/: the SQLite interop is found through the library path.
     LD_LIBRARY_PATH="$app/bin" fastcgi-mono-server4 /applications=/:"$site"/ /socket=tcp:127.0.0.1:$((port + 2)) > "$run/mono.log" 2>&1 &
     nginx -c "$run/nginx.conf" -p "$run" &

@@ -1,5 +1,5 @@
 // Stand-in for SQL Server: the stored procedures the application calls, written against the case
-// tables of 004_CALTETIAePEPData/sql/cases.sql and the reference tables beside them. Their parameters
+// tables of CALTETIA.ePEP.Data/sql/cases.sql and the reference tables beside them. Their parameters
 // are the ones the callers (CaseInformation, Scorecard, CaseFile) send; their columns the ones the readers read.
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ePEP.Tests
 {
-    /// <summary>The business layer in offline mode, on the database built from 004_CALTETIAePEPData/sql.</summary>
+    /// <summary>The business layer in offline mode, on the database built from CALTETIA.ePEP.Data/sql.</summary>
     public class BusinessTests
     {
         public BusinessTests()

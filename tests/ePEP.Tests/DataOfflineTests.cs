@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ePEP.Tests
 {
-    /// <summary>The data layer in offline mode, on the database built from 004_CALTETIAePEPData/sql.</summary>
+    /// <summary>The data layer in offline mode, on the database built from CALTETIA.ePEP.Data/sql.</summary>
     public class DataOfflineTests
     {
         static List<object[]> Rows(IDataReader reader, params string[] columns)

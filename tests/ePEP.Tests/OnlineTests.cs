@@ -29,7 +29,7 @@ namespace ePEP.Tests
         public OnlineServer()
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", ".."));
-            File.Copy(Path.Combine(root, "004_CALTETIAePEPData", "bin", "ePEP.db"), db);
+            File.Copy(Path.Combine(root, "CALTETIA.ePEP.Data", "bin", "ePEP.db"), db);
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;

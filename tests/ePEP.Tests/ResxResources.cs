@@ -27,7 +27,7 @@ namespace ePEP.Tests
 
         public override IResourceProvider CreateGlobalResourceProvider(string classKey)
         {
-            return new ResxResources { _file = Path.Combine("../../../002_CALTETIA/src/CALTETIA/App_GlobalResources", classKey.Replace("Resources.", "") + ".resx") };
+            return new ResxResources { _file = Path.Combine("../../../CALTETIA/src/CALTETIA/App_GlobalResources", classKey.Replace("Resources.", "") + ".resx") };
         }
 
         public override IResourceProvider CreateLocalResourceProvider(string virtualPath)

@@ -19,7 +19,7 @@ namespace ePEP.Tests
 
         static string Copy()
         {
-            File.Copy(Path.Combine(Root, "004_CALTETIAePEPData/bin/ePEP.db"), Database);
+            File.Copy(Path.Combine(Root, "CALTETIA.ePEP.Data/bin/ePEP.db"), Database);
             return Database;
         }
 
